@@ -1,0 +1,82 @@
+using UnityEngine;
+
+public class TextMeshSize : MonoBehaviour {
+	public TextMesh		textMesh;
+	public float		lineWidth = 70;
+	
+	public bool		autoDispose;
+
+	private int		_numLines;
+	private Vector3	_size;
+
+	private float _textSize;
+
+	void Awake(){
+		if(autoDispose){
+			Destroy(this);
+		}
+	}
+	
+	public Vector3 Size{
+		get{ return _size; }
+	}
+	
+	public void SetText(string text){
+		SetText(textMesh, text);
+	}
+	
+	public void SetText(TextMesh textMesh, string text){
+		_numLines = 0;
+		
+		if(string.IsNullOrEmpty(text)){
+			_size = Vector3.zero;
+			textMesh.text = string.Empty;
+			return;
+		}
+
+		text = text.Trim();
+
+		char[] separator = {'\n'};
+		string[] lines = text.Split(separator);
+		int num = lines.Length;
+		textMesh.text = text.Substring(0, 1);
+
+		if(_textSize <= 0){
+			_textSize = textMesh.renderer.bounds.size.x;
+		}
+
+		int lineSize = Mathf.FloorToInt(lineWidth / _textSize);
+		
+		string str2 = string.Empty;
+
+
+		for(int i=0; i < num; ++i){
+			string line = lines[i].Trim();
+
+			while(line.Length > 0){
+				string newLine = string.Empty;
+
+				if(line.Length <= lineSize){
+					newLine = line;
+					line = string.Empty;
+				}else{
+					newLine = line.Substring(0, lineSize);
+					line = line.Substring(lineSize, line.Length-lineSize).Trim();
+				}
+
+				
+				if(string.IsNullOrEmpty(str2)){
+					_numLines++;
+					str2 = newLine;
+				}else{
+					_numLines++;
+					str2 = str2 + "\n" + newLine;
+				}
+			}
+		}
+
+		textMesh.text = str2;
+		
+		_size = textMesh.renderer.bounds.size;
+	}
+}

@@ -1,0 +1,15 @@
+using UnityEngine;
+
+public class LoginControl : MonoBehaviour
+{
+    public UIGateway UI_Gateway;
+    
+    private void Awake()
+    {
+    }
+    
+    private void Start()
+    {
+        UI_Gateway.ActiveUI();
+    }
+}

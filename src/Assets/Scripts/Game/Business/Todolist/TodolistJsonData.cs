@@ -1,0 +1,6 @@
+using System.Collections.Generic;
+
+public class TodolistJsonData
+{
+    public List<TodolistConfig> activitys;
+}

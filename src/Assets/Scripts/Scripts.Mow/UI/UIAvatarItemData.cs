@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class UIAvatarItemData : IGridDataHolder
+{
+    public int avatar_id;
+}
