@@ -2,6 +2,16 @@ using Holoville.HOTween;
 using UnityEngine;
 
 /// <summary>
+/// 货币栏按钮（与按钮物体同名）
+/// </summary>
+public enum UIBtnConfig
+{
+	btn_addcoin,
+	btn_addgold,
+	btn_addenergy,
+}
+
+/// <summary>
 /// <c> UIInfos </c> displays player's coin, gold, and energy information on the user interface.
 /// </summary>
 public class UIInfos : MonoBehaviour, ITutorialActivator

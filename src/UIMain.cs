@@ -9,6 +9,18 @@ public enum UIMainMode
 	Head		 = 1 << 2,
 	Menu		 = 1 << 3,	
 	Back		 = 1 << 4,
+	Battle_Timer = 1 << 5,
+	None		 = Closed,
+	Full		 = Info_Extra | Infos | Head | Menu,
+}
+
+/// <summary>
+/// 主界面：按模式显示各部分
+/// </summary>
+public interface IUIMain
+{
+	UIMainMode Mode { get; }
+	void SetMode(UIMainMode mode);
 }
 
 public class UIMain : MonoBehaviour, ITutorialActivator, IUIMain

@@ -42,7 +42,7 @@ public class UIDropQueryItem : UIGridItem
 		Type.text = _state.dungeonConfig.type == DungeonType.Elite ? mySingleton<MyLanguageManager>.Instance.GetSysText("dungeon_elite"/*"英雄"*/) : string.Empty;
 		if (_state.dungeonConfig.times > 0 && _state.dungeonState != null)
 		{
-			Count.text = (_state.dungeonConfig.times - _state.dungeonState.reset * _state.dungeonConfig.times) + "/" + _state.dungeonConfig.times;
+			Count.text = (_state.dungeonConfig.times - (_state.dungeonState.times - _state.dungeonState.reset * _state.dungeonConfig.times)) + "/" + _state.dungeonConfig.times;
 		}
 		else
 		{

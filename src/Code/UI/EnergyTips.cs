@@ -20,9 +20,9 @@ public class EnergyTips : DockedTips
                 _tipText0 = mySingleton<MyLanguageManager>.Instance.GetSysText("energy_tips0");
             }
             int n = mySingleton<PlayerInfo>.Instance.energy_max - mySingleton<PlayerInfo>.Instance.energy;
-            int energyFull = n * (mySingleton<MyEnergyManager>.Instance.ENERGY_INTERVAL);
+            int energyFull = (n - 1) * (mySingleton<MyEnergyManager>.Instance.ENERGY_INTERVAL);
             int t = mySingleton<MyEnergyManager>.Instance.last_refresh_time + mySingleton<MyEnergyManager>.Instance.ENERGY_INTERVAL - ServerTime.Time;
-            energyFull -= t;
+            energyFull += t;
             Content.text = string.Format(_tipText0, Format(dateTime.Hour, dateTime.Minute, dateTime.Second),
                 mySingleton<MyEnergyManager>.Instance.buy_times, mySingleton<MyEnergyManager>.Instance.buy_max_times, Format(t), Format(energyFull), mySingleton<MyEnergyManager>.Instance.ENERGY_INTERVAL/60);
         }

@@ -61,7 +61,7 @@ public class UITower : UIPanelBase
         {
             if (mySingleton<MyTowerManager>.Instance.ResetTimes > 0)
             {
-                mySingleton<MyUIManager>.Instance.ShowMessageBox(mySingleton<MyLanguageManager>.Instance.GetSysText("tower_reset_tint "),
+                mySingleton<MyUIManager>.Instance.ShowMessageBox(mySingleton<MyLanguageManager>.Instance.GetSysText("tower_reset_tint"),
                     UIMessageBoxType.OkCancel,
                     type => { if (type == UIMessageBoxConfirmType.Ok) { mySingleton<MyNetManager>.Instance.towerController.TowerReset(); } });
             }

@@ -83,12 +83,27 @@ public class UICardAcquired : UIPanelBase, ITutorialActivator {
     }
 
     public void ShowCardAcquired(GoodsNode node) {
+        if (node.Id != 0 && IsPending(node.Id)) {
+            return;
+        }
         if (node.Id != 0 && _usedGoodsIdList.Contains(node.Id)) {
             Close();
             return;
         }
         _queue.Enqueue(node);
         _usedGoodsIdList.Add(node.Id);
+    }
+
+    private bool IsPending(int goodsId) {
+        if (_current != null && _current.Id == goodsId && _step == ProgressStep.Card) {
+            return true;
+        }
+        foreach (var item in _queue) {
+            if (item.Id == goodsId) {
+                return true;
+            }
+        }
+        return false;
     }
 
     private void ShowCard(GoodsNode node) {

@@ -49,11 +49,11 @@ namespace model
 		public override bool Update ()
 		{	
 			UIBase curr=mySingleton<MyUIManager>.Instance.UI_Control.CurrentLayer.GetTop();
-			if(curr.Name==UIConfig.ui_Blacksmith)
+			if(message.result==1 && curr.Name==UIConfig.ui_Blacksmith)
 			{
 				(curr as UIBlacksmith).SetEquipUpgradeResult(message);
 			}
-			else
+			else if(message.result!=1)
 			{
 				mySingleton<MyUIManager>.Instance.UI_TextTint.Show(
 					mySingleton<MyLanguageManager>.Instance.GetServerNotice(message.result));

@@ -96,6 +96,41 @@ public enum UIConfig
     ui_BasicStat,
     ui_ChangeName,
 
+    ui_Loading,
+    ui_AddCoin,
+    ui_matrix,
+    ui_Charge,
+    ui_ConsumableHeroList,
+    ui_HeroEquipList,
+    ui_CardAcquired,
+    ui_Blacksmith,
+    ui_HeroDetail,
+    ui_Embattle,
+    ui_DungeonEntry,
+    ui_DropQuery,
+    ui_BattleSucc,
+    ui_BattleFailed,
+    ui_TowerIntro,
+    ui_ToDoList,
+    ui_Shop_Tower,
+    ui_ShopPop,
+    ui_ServerNotice,
+    ui_QueryDungeons,
+    ui_Heroes,
+    ui_HeroSkillUnlock,
+    ui_GoodsSell,
+    ui_DungeonFarmResult,
+    ui_DungeonDifficulty,
+    ui_ChestOpen,
+    ui_ChangeAvatar,
+    ui_BattleMenu,
+    ui_BattleHeroList,
+    ui_BattleHeroItem,
+    ui_AwardPanel,
+    ui_ArenaRecord,
+    ui_ArenaRank = ui_Arena_rank,
+    ui_None = -1,
+
 }
 
 public enum UIType
@@ -103,6 +138,9 @@ public enum UIType
     Panel,
     Fixed,
     Popup,
+    Common,
+    Custom2,
+    Pop = Popup,
 }
 
 public class UIControl : MonoBehaviour

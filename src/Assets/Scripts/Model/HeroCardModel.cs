@@ -31,6 +31,7 @@ namespace model
 			if(page==null)
 			{
 				myDebug.LogError("英雄卡错误","None");
+				return false;
 			}
 			if(message.result==1)
 			{//如果使用英雄卡成功

@@ -77,6 +77,8 @@ public class UIHeroes : UIPanelBase, ITutorialActivator, IGoodsModule
 			if(Mathf.Approximately(size.y, 0f))
 			{
 				pos.x = 20f;
+				UncollectedTitle.transform.localPosition = pos;
+				Uncollected.Offset.x = pos.x + 30f + 59.5f;
 			}
 			else if(_UncollectedHeroInfos.Count > 0)
 			{

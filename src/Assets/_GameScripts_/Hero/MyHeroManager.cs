@@ -65,7 +65,7 @@ public class MyHeroManager : mySingleton<MyHeroManager>
         HeroGrowthConfig[] heroGrowthConfigs = null;
         foreach (HeroGrowthConfig heroGrowthConfig in collection.HeroGrowthConfigList)
         {
-            if (heroGrowthConfig.color != color)
+            if (heroGrowthConfig.color != color || heroGrowthConfigs == null)
             {
                 color = heroGrowthConfig.color;
                 if (!HeroGrowthConfigMap.TryGetValue(color, out heroGrowthConfigs))

@@ -3,7 +3,7 @@ using System.IO;
 using ProtoBuf.Meta;
 using UnityEngine;
 
-public class MyNetManager
+public class MyNetManager : mySingleton<MyNetManager>
 {
     public static List<control.Controller> m_ControllerList = new List<control.Controller>();
     private bool _bConnecting = false;

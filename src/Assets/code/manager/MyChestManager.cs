@@ -104,7 +104,8 @@ public class MyChestManager : mySingleton<MyChestManager>
     {
         _chestInfos[info.box_id] =  new ChestInfo
         {
-            ChestData = info
+            ChestData = info,
+            Config = GetChestConfig(info.box_id)
         };
 
         // 追踪点事件 ：宝箱

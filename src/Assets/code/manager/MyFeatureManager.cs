@@ -58,7 +58,7 @@ public class MyFeatureManager : mySingleton<MyFeatureManager>
         foreach (var item in _featureConfigPool.Values)
         {
             if (_availables.Contains(item)) continue;
-            if (item.level == PlayerInfo.Instance.level)
+            if (item.level == level)
             {  
                 config = item;
                 break;

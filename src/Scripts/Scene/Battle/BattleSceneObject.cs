@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using proto;
-using GameUtility;
+using static GameUtility;
 using Holoville.HOTween;
 using System.Linq;
 using HOTween = Holoville.HOTween.HOTween;
@@ -217,6 +217,7 @@ public class BattleSceneObject : MonoBehaviour
         {
             GameObject ao = playEffect(skillConfig.config.icon, Vector3.zero, transform);
             AoEEffect effect = ao.GetComponentInChildren<AoEEffect>();
+            showAttack(target, hero, skillConfig, skillConfig.effects, skillConfig.config.attack_interval * 0.001f);
             return;
         }
 
@@ -475,6 +476,7 @@ public class BattleSceneObject : MonoBehaviour
     {
         // if the screen is doing the change behavior, stop any operation
         if (isGoNext) return;
+        isGoNext = true;
 
         NextBattle.SetActive(false);
         List<Hero> leftList = heroList;
@@ -683,6 +685,9 @@ public class BattleSceneObject : MonoBehaviour
         isFightEnd = true;
         foreach (Hero hero in heroList)
             DestroyObject(hero.gameObject);
+        if (MyBattleManager.Instance.battleType == BattleType.Tower || MyBattleManager.Instance.battleType == BattleType.ArenaChallenge || MyBattleManager.Instance.battleType == BattleType.ArenaRecord)
+            StartCoroutine(WaitAndFinish(0f));
+        else
         MyNetManager.Instance.dungeonController.FinishDungeon((int)BattleResult.Fail, 0);
     }
 
@@ -1301,7 +1306,7 @@ public class BattleSceneObject : MonoBehaviour
         int i = 0;
         foreach (p_hero p in list)
         {
-            p_hero_attr attr = MyHeroManager.Instance.GetMonsterAttr(BattleType.Tower, p.id);
+            p_hero_attr attr = MyHeroManager.Instance.GetMonsterAttr(MyBattleManager.Instance.battleType, p.id);
             if (attr != null && attr.hp <= 0)
             {
                 i++;

@@ -452,7 +452,7 @@ public class Hero : MonoBehaviour, IAnimationReceiver
 				end = 430f;
 			}
             DefaultPosition = new Vector3(start, movePos.y, movePos.z);
-			endMovePos = new Vector3(end, endMovePos.y, endMovePos.z);
+			endMovePos = new Vector3(end, movePos.y, movePos.z);
 			updateRow();
 			if (group == 2)
 			{
@@ -1292,6 +1292,7 @@ public class Hero : MonoBehaviour, IAnimationReceiver
 		if (dmg > 0)
 		{
 			CurrentDamage = dmg;
+			attacker.totalDamage += dmg;
 
 			GameObject tempObj = GameFactory.Instance.CreateGameText(GameText.Damage);
 			DamageTextUnit text = tempObj.GetComponent<DamageTextUnit>();
@@ -1828,6 +1829,7 @@ public class Hero : MonoBehaviour, IAnimationReceiver
 			if (triggerSkill > 0 && triggerCd.remainTime <= 0)
 			{
 				//是否有碰撞技能
+				updateTriggerTimer = 0f;
 				bool isTrigger = mySingleton<MySkillManager>.Instance.FindTriggerTarget(this, triggerSkill);
 				if (isTrigger)
 				{
@@ -1848,7 +1850,8 @@ public class Hero : MonoBehaviour, IAnimationReceiver
         updateOverlapTimer += deltaTime;
         if (updateOverlapTimer > 0.5f)
         {
-            if (!attacking && mySingleton<MyBattleManager>.Instance.battleType != BattleType.Arena)
+            updateOverlapTimer = 0f;
+            if (!attacking && unitRoot != null && mySingleton<MyBattleManager>.Instance.battleType != BattleType.Arena)
             {
                 if (isOverlap())
                 {

@@ -122,9 +122,9 @@ public class UIDungeonEntry : UIPanelBase, ITutorialActivator, IDungeonModule
 			if (GetTimesCurrent(_dungeonState) >= _dungeonState.dungeonConfig.times)
 			{
 				int cost = 0;
-				if (GetTimesCurrent(_dungeonState) < _dungeonState.dungeonConfig.reset_cost.Length)
+				if (_dungeonState.dungeonState.reset < _dungeonState.dungeonConfig.reset_cost.Length)
 				{
-					cost = _dungeonState.dungeonConfig.reset_cost[GetTimesCurrent(_dungeonState)];
+					cost = _dungeonState.dungeonConfig.reset_cost[_dungeonState.dungeonState.reset];
 				}
 				else
 				{

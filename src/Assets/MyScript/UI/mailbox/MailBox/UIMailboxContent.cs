@@ -112,7 +112,6 @@ public class UIMailboxContent : UIPopBase
             goods_tid = new int[m],
             goods_num = new int[m]
         };
-        award.ConvertGoodsToMoney();
 
         if (m > 0)
         {
@@ -125,12 +124,13 @@ public class UIMailboxContent : UIPopBase
                 award.goods_num[i] = goodsNum;
             }
         }
+        award.ConvertGoodsToMoney();
 
         if (award.coin > 0)
         {
             item = AddAwards(item, AwardItemType.awardsmall_coin);
             item.Icon.SetSprite(AwardItemType.awardsmall_coin.ToString());
-            item.Count.text = "x" + mailItem.coin;
+            item.Count.text = "x" + award.coin;
             item.Layout();
             _awardItems.Add(item);
         }
@@ -139,7 +139,7 @@ public class UIMailboxContent : UIPopBase
         {
             item = AddAwards(item, AwardItemType.awardsmall_gold);
             item.Icon.SetSprite(AwardItemType.awardsmall_gold.ToString());
-            item.Count.text = "x" + mailItem.gold;
+            item.Count.text = "x" + award.gold;
             item.Layout();
             _awardItems.Add(item);
         }

@@ -154,6 +154,6 @@ public class MyTodolistManager : mySingleton<MyTodolistManager>
     public bool TrackPointVisible(int param = 0)
     {
         return _completeSign
-            && mySingleton<MyFeatureManager>.Instance.CheckFeatureEnabled (UIConfig.ui_ToDoList);
+            && mySingleton<MyFeatureManager>.Instance.CheckFeatureEnabled (UIConfig.ui_ToDoList, 0);
     }
 }

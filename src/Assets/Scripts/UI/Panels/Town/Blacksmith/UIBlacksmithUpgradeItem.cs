@@ -59,7 +59,6 @@ public class UIBlacksmithUpgradeItem : UIGridItem
         }
         else
         {
-            OnRemoveClick();
         }
         _currentDownItem = null;
     }

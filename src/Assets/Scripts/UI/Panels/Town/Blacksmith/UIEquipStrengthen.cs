@@ -158,7 +158,7 @@ public class UIEquipStrengthen : UISubBase
         }
         else
         {
-            EquipLocation.text = string.Format(mySingleton<MyLanguageManager>.Instance.GetSysText("equip_equipped"), string.Format("<color=#{0}>{1}</color>", _heroColors[_equipBefore.LocateHero.heroConfig.color], _equipBefore.LocateHero.heroConfig.name));
+            EquipLocation.text = string.Format(mySingleton<MyLanguageManager>.Instance.GetSysText("equip_equipped"), string.Format("<color=#{0}>{1}</color>", _heroColors[(int)_equipBefore.LocateHero.heroConfig.color], _equipBefore.LocateHero.heroConfig.name));
         }
         Equip.SetData(_equipBefore);
         if (_equipAfter != null)
