@@ -47,6 +47,7 @@ public static class Program
             {
                 Console.WriteLine("! " + e.Message);
             }
+            Player.Frame();
         }
     }
 

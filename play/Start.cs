@@ -11,6 +11,7 @@ public class Settings
     public string GatewayURL { get; set; }
     public string CDN_URL { get; set; }
     public string NoticeURL { get; set; }
+    /// <summary>The device's storage; empty: a new folder for each run.</summary>
     public string PersistentDataPath { get; set; }
 
     public static Settings Read(string file)
@@ -24,7 +25,9 @@ public static class Start
     /// <summary>The scenes the code loads by build id, as the root prefab files each one holds.</summary>
     public static void RegisterScenes()
     {
-        Player.RegisterScene(GameStart.LoginScene, "scenes/launcher");
+        Player.RegisterScene(GameStart.LoginScene, "scenes/launcher", "scenes/login");
+        Player.RegisterScene(GameStart.LoadingScene, "scenes/loading");
+        Player.RegisterScene(GameStart.CityScene, "scenes/city");
     }
 
     /// <summary>Applies the settings and loads scene 0.</summary>
@@ -33,27 +36,30 @@ public static class Start
         URL.GatewayURL = settings.GatewayURL;
         URL.CDN_URL = settings.CDN_URL;
         URL.NoticeURL = settings.NoticeURL;
-        if (!string.IsNullOrEmpty(settings.PersistentDataPath))
-            Application.persistentDataPath = Path.GetFullPath(settings.PersistentDataPath);
+        Application.persistentDataPath = string.IsNullOrEmpty(settings.PersistentDataPath)
+            ? Path.Combine(Path.GetTempPath(), "arpg-" + Guid.NewGuid().ToString("N"))
+            : Path.GetFullPath(settings.PersistentDataPath);
         RegisterScenes();
         Player.LoadLevel(GameStart.LoginScene);
     }
 
-    /// <summary>An active object by its path from a root, or the one active object whose path ends with it.</summary>
+    /// <summary>An active object by its path from a root, or the one active object whose path ends with it.
+    /// A name shared by siblings takes its place among them: <c>Server[1]</c>, as <c>show</c> prints it.</summary>
     public static GameObject Find(string path)
     {
-        GameObject found = Player.FindPath(path);
-        if (found != null && found.activeInHierarchy)
-            return found;
-        found = null;
+        GameObject found = null;
         foreach (GameObject root in Player.Roots())
             foreach (Transform t in root.GetComponentsInChildren<Transform>())
-                if (PathOf(t).EndsWith("/" + path))
-                {
-                    if (found != null)
-                        throw new ArgumentException("more than one object ends with " + path);
-                    found = t.gameObject;
-                }
+            {
+                string full = PathOf(t);
+                if (full != path && !full.EndsWith("/" + path))
+                    continue;
+                if (found != null && full != path)
+                    throw new ArgumentException("more than one object ends with " + path);
+                found = t.gameObject;
+                if (full == path)
+                    return found;
+            }
         if (found == null)
             throw new ArgumentException("no active object " + path);
         return found;
@@ -77,7 +83,21 @@ public static class Start
 
     public static string PathOf(Transform t)
     {
-        return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
+        return t.parent == null ? t.name : PathOf(t.parent) + "/" + NameOf(t);
+    }
+
+    /// <summary>The name, with its place among same-named siblings when it has some.</summary>
+    static string NameOf(Transform t)
+    {
+        int index = 0, count = 0;
+        foreach (Transform sibling in t.parent)
+            if (sibling.name == t.name)
+            {
+                if (sibling == t)
+                    index = count;
+                count++;
+            }
+        return count > 1 ? t.name + "[" + index + "]" : t.name;
     }
 
     /// <summary>The active objects as an indented tree: names, the game's components, texts, sprites, buttons.</summary>
@@ -95,7 +115,7 @@ public static class Start
 
     static void Print(Transform t, int depth, StringBuilder text)
     {
-        text.Append(' ', depth * 2).Append(t.name);
+        text.Append(' ', depth * 2).Append(t.parent == null ? t.name : NameOf(t));
         foreach (Component c in t.GetComponents<Component>())
             text.Append(Describe(c));
         text.AppendLine();
@@ -103,7 +123,7 @@ public static class Start
             if (child.gameObject.activeSelf)
                 Print(child, depth + 1, text);
             else
-                text.Append(' ', depth * 2 + 2).Append(child.name).AppendLine(" (hidden)");
+                text.Append(' ', depth * 2 + 2).Append(NameOf(child)).AppendLine(" (hidden)");
     }
 
     static string Describe(Component c)

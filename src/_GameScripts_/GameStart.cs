@@ -12,7 +12,7 @@ public static class GameStart
     public const int BattleScene = 3;
 
     /// <summary>
-    /// 登录后：经过加载场景（更新资源、读配置和图集）进入主城
+    /// 登录后：经过加载场景（更新资源、读配置和图集、取玩家数据）进入主城
     /// </summary>
     public static void EnterCity()
     {
@@ -23,6 +23,49 @@ public static class GameStart
         }
         tasks.Add(new PreloadingConfigCollectionTask());
         tasks.Add(new PreloadingAtlasTask());
+        tasks.Add(new PreloadingDataTask());
+        MySystemManager.Instance.LevelLoadedSignal.Connect(OnLevelLoaded);
         Framework.LoadLevelAsync(CityScene, LoadingScene, tasks);
+    }
+
+    /// <summary>
+    /// 配置读完后初始化各管理器和红点检测
+    /// </summary>
+    public static void InitManagers()
+    {
+        mySingleton<MyResourceManager>.Instance.Initialize();
+        mySingleton<MyHeroManager>.Instance.Initialize();
+        mySingleton<MyGoodsManager>.Instance.Initialize();
+        mySingleton<MyFeatureManager>.Instance.Initialize();
+        mySingleton<MyFeatureManager>.Instance.InitFeatures();
+        mySingleton<MyChestManager>.Instance.Initialize();
+        mySingleton<MyTaskManager>.Instance.Initialize();
+        mySingleton<MyTodolistManager>.Instance.Initialize();
+        mySingleton<MySignManager>.Instance.Initialize();
+        mySingleton<MyShopManager>.Instance.Initialize();
+        mySingleton<MyMidasManager>.Instance.Initialize();
+        mySingleton<MyTutorialManager>.Instance.Initialize();
+
+        mySingleton<MyHeroManager>.Instance.InitTrackDetector();
+        mySingleton<MyGoodsManager>.Instance.InitTrackDetector();
+        mySingleton<MyMailManager>.Instance.InitTrackDetector();
+        mySingleton<MySignManager>.Instance.InitTrackDetector();
+        mySingleton<MyTaskManager>.Instance.InitTrackDetector();
+        mySingleton<MyTodolistManager>.Instance.InitTrackDetector();
+        mySingleton<MyChargeManager>.Instance.InitTrackDetector();
+        mySingleton<MyChestManager>.Instance.InitTrackDetectors();
+    }
+
+    /// <summary>
+    /// 第一次进入主城：主界面按当前界面层显示（信号里的编号是目标场景，这里看实际载入的场景）
+    /// </summary>
+    private static void OnLevelLoaded(int level)
+    {
+        if (UnityEngine.Application.loadedLevel != CityScene)
+        {
+            return;
+        }
+        MySystemManager.Instance.LevelLoadedSignal.Disconnect(OnLevelLoaded);
+        mySingleton<MyUIManager>.Instance.UI_Control.UpdateCurrents();
     }
 }

@@ -1,6 +1,9 @@
-// Boots the game once for the whole test run, the way the start does, on temp folders.
+// Boots the game once for the whole test run, the way the start does, against the server stand-ins started in this
+// process on free ports, on temp folders.
 using System;
 using System.IO;
+using System.Threading;
+using GameServer;
 using UnityEngine;
 using Xunit;
 
@@ -9,6 +12,8 @@ using Xunit;
 public static class Game
 {
     static bool _booted;
+
+    public static ServerHost Server { get; private set; }
 
     /// <summary>Resources of the build plus the tests' own prefab files (Data/), in a temp folder.</summary>
     public static void Boot()
@@ -21,14 +26,55 @@ public static class Game
         Copy(Path.Combine(AppContext.BaseDirectory, "Resources"), resources);
         Copy(Path.Combine(AppContext.BaseDirectory, "Data"), resources);
         Resources.Root = resources;
-        Start.Boot(new Settings
-        {
-            GatewayURL = "http://127.0.0.1:1/gateway/{0}/{1}.unity3d",
-            CDN_URL = "http://127.0.0.1:1/gateway/res/{0}/",
-            NoticeURL = "http://127.0.0.1:1/notice/{0}.txt",
-            PersistentDataPath = Path.Combine(root, "persistent"),
-        });
+        Server = new ServerHost(ServerHost.DefaultData, 0, 0);
+        Start.Boot(Settings(Server.HttpPort, Path.Combine(root, "persistent")));
         Player.Frames(2);
+    }
+
+    public static Settings Settings(int httpPort, string persistent = null)
+    {
+        string cdn = "http://127.0.0.1:" + httpPort + "/";
+        return new Settings
+        {
+            GatewayURL = cdn + "gateway/{0}/{1}.unity3d",
+            CDN_URL = cdn + "gateway/res/{0}/",
+            NoticeURL = cdn + "notice/{0}.txt",
+            PersistentDataPath = persistent,
+        };
+    }
+
+    /// <summary>Runs frames until the condition holds, giving the network time between them; false after the timeout.</summary>
+    public static bool Until(Func<bool> condition, float seconds = 10f)
+    {
+        DateTime end = DateTime.UtcNow.AddSeconds(seconds);
+        while (!condition())
+        {
+            if (DateTime.UtcNow > end)
+                return false;
+            Player.Frame();
+            Thread.Sleep(1);
+        }
+        return true;
+    }
+
+    /// <summary>Logs in as the start does (account, server, enter) and waits for the town's HUD; once per run.</summary>
+    public static void EnterTown()
+    {
+        Boot();
+        if (Application.loadedLevel == GameStart.CityScene)
+            return;
+        Assert.True(Until(() => Active("LoginScene/UILogin")), "the account popup shows");
+        Start.Type("UILogin/Account", "tester");
+        Start.Tap("UILogin/Login");
+        Player.Frames(2);
+        Start.Tap("Gateway/Selected/Enter");
+        Assert.True(Until(() => Active("City/HUD/Infos")), "the town's HUD shows");
+    }
+
+    public static bool Active(string path)
+    {
+        GameObject go = Player.FindPath(path);
+        return go != null && go.activeInHierarchy;
     }
 
     static void Copy(string from, string to)

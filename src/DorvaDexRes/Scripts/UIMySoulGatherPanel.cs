@@ -221,6 +221,8 @@ public class UIGateway : AbstractUIBase {
 		HideProgress();
 		MySystemManager.Instance.UpdateSignal.Disconnect(CheckProgress);
 		UpdateGateways();
+		if (OnGatewayInit != null)
+			OnGatewayInit();
 		(result as Misc.Networking.Rpc.AsyncToken).Response.assetBundle.Unload(true);
 		DorvaDexEventListener.instance.initSdk();
 	}

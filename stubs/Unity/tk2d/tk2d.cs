@@ -105,6 +105,8 @@ public class tk2dUIToggleButton : MonoBehaviour
     public tk2dUIItem uiItem;
     public GameObject onStateGO;
     public GameObject offStateGO;
+    public GameObject sendMessageTarget;
+    public string SendMessageOnToggleMethodName = "";
     [SerializeField] bool isOn;
     internal bool inToggleGroup;
 
@@ -134,10 +136,13 @@ public class tk2dUIToggleButton : MonoBehaviour
     void OnEnable() { if (uiItem != null) uiItem.OnClick += Clicked; }
     void OnDisable() { if (uiItem != null) uiItem.OnClick -= Clicked; }
 
+    /// <summary>A tap toggles it (in a group, only on) and tells the send-message target.</summary>
     void Clicked()
     {
         if (!inToggleGroup || !isOn)
             IsOn = !isOn;
+        if (sendMessageTarget != null && !string.IsNullOrEmpty(SendMessageOnToggleMethodName))
+            sendMessageTarget.SendMessage(SendMessageOnToggleMethodName, this);
     }
 
     void ShowState()

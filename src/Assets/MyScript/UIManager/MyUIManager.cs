@@ -130,10 +130,18 @@ public partial class MyUIManager : mySingleton<MyUIManager>
     }
 
     /// <summary>
-    /// 主菜单按钮名对应的界面（按钮以界面名命名）
+    /// 主界面按钮名对应的界面：按钮以界面名命名，货币栏的加号按钮对应点金手和充值
     /// </summary>
     public UIConfig MainMenuButtonReflect(string name)
     {
+        if (name == UIBtnConfig.btn_addcoin.ToString())
+        {
+            return UIConfig.ui_AddCoin;
+        }
+        if (name == UIBtnConfig.btn_addgold.ToString())
+        {
+            return UIConfig.ui_Charge;
+        }
         if (!string.IsNullOrEmpty(name) && Enum.IsDefined(typeof(UIConfig), name))
         {
             return (UIConfig)Enum.Parse(typeof(UIConfig), name);
@@ -142,12 +150,30 @@ public partial class MyUIManager : mySingleton<MyUIManager>
     }
 
     /// <summary>
-    /// 执行主界面按钮：打开对应界面，打不开时返回false
+    /// 执行主界面按钮：返回键关闭最上面的界面，体力加号购买体力，其他按钮打开对应界面；打不开时返回false
     /// </summary>
     public bool ButtonExecute(string name)
     {
+        if (UI_Control == null)
+        {
+            return false;
+        }
+        if (name == BackButton)
+        {
+            UIBase top = UI_Control.CurrentLayer.GetTop();
+            if (top != null)
+            {
+                top.Close();
+            }
+            return true;
+        }
+        if (name == UIBtnConfig.btn_addenergy.ToString())
+        {
+            BuyEnergy();
+            return true;
+        }
         UIConfig ui = MainMenuButtonReflect(name);
-        if (ui == UIConfig.ui_None || UI_Control == null)
+        if (ui == UIConfig.ui_None)
         {
             return false;
         }
@@ -156,6 +182,25 @@ public partial class MyUIManager : mySingleton<MyUIManager>
             UI_MainMenu.Show = false;
         }
         return UI_Control.ShowUI(ui) != null;
+    }
+
+    public const string BackButton = "Back";
+
+    /// <summary>
+    /// 确认后购买体力
+    /// </summary>
+    private void BuyEnergy()
+    {
+        MyEnergyManager energy = mySingleton<MyEnergyManager>.Instance;
+        string text = string.Format(mySingleton<MyLanguageManager>.Instance.GetSysText("energy_buy_tint"),
+            energy.GetBuyEnergyCost(), energy.GetBuyEnergyNum(), energy.buy_times);
+        ShowMessageBox(text, UIMessageBoxType.OkCancel, type =>
+        {
+            if (type == UIMessageBoxConfirmType.OK)
+            {
+                mySingleton<MyNetManager>.Instance.playerController.BuyEnergy();
+            }
+        });
     }
 
     public object FindChild(GameObject parent, string name)

@@ -128,6 +128,13 @@ public enum UIConfig
     ui_BattleHeroItem,
     ui_AwardPanel,
     ui_ArenaRecord,
+    ui_PlayerPanel,
+    ui_FirstCharge,
+    ui_LevelUp,
+    ui_Backpack,
+    ui_Fragments,
+    ui_Dungeons,
+    ui_Chest,
     ui_ArenaRank = ui_Arena_rank,
     ui_None = -1,
 
