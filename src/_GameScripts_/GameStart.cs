@@ -12,10 +12,18 @@ public static class GameStart
     public const int BattleScene = 3;
 
     /// <summary>
-    /// 登录后：经过加载场景（更新资源、读配置和图集、取玩家数据）进入主城
+    /// 登录后：经过加载场景（更新资源、读配置和图集、取玩家数据）进入主城；需要更新客户端时只提示更新
     /// </summary>
     public static void EnterCity()
     {
+        if (GameInfo.UpType == UpDateType.AppForceUpdate)
+        {
+            mySingleton<MyUIManager>.Instance.UI_FatalMessage.Message(
+                mySingleton<MyLanguageManager>.Instance.GetSysText("update_app_force"),
+                mySingleton<MyLanguageManager>.Instance.GetSysText("system_ok"),
+                () => UnityEngine.Application.OpenURL(URL.GetResource()));
+            return;
+        }
         TaskQueue tasks = new TaskQueue();
         if (GameInfo.UpType == UpDateType.UpdateList)
         {
@@ -67,5 +75,6 @@ public static class GameStart
         }
         MySystemManager.Instance.LevelLoadedSignal.Disconnect(OnLevelLoaded);
         mySingleton<MyUIManager>.Instance.UI_Control.UpdateCurrents();
+        mySingleton<MyUIManager>.Instance.UpdateMaskAndMainMenu();
     }
 }

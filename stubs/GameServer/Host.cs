@@ -38,6 +38,10 @@ namespace GameServer
             _http.Start();
             new Thread(AcceptClients) { IsBackground = true }.Start();
             new Thread(ServeHttp) { IsBackground = true }.Start();
+            foreach (Type t in typeof(ServerHost).Assembly.GetTypes())
+                foreach (System.Reflection.MethodInfo m in t.GetMethods(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
+                    if (m.IsDefined(typeof(OnStartAttribute), false))
+                        m.Invoke(null, new object[] { this });
         }
 
         static int FreePort()
@@ -105,7 +109,7 @@ namespace GameServer
         {
             string[] parts = path.Trim('/').Split('/');
             if (parts.Length >= 3 && parts[0] == "gateway" && parts[1] == "res")
-                return Read(Path.Combine(_data, "res", string.Join("/", parts, 3, parts.Length - 3)));
+                return Read(Path.Combine(_data, "res", string.Join("/", parts, 2, parts.Length - 2)));
             if (parts.Length == 3 && parts[0] == "gateway")
                 return GatewayBundle(Path.GetFileNameWithoutExtension(parts[2]));
             if (parts.Length == 2 && parts[0] == "notice")
@@ -141,6 +145,9 @@ namespace GameServer
                 s.Write(bytes, 0, bytes.Length);
             }
         }
+
+        /// <summary>True once the host is disposed (a timer started by an [OnStart] method stops then).</summary>
+        public bool Stopped { get { return _stopped; } }
 
         public void Dispose()
         {

@@ -16,11 +16,16 @@ namespace GameServer
         public HandlesAttribute(PacketType type) { Type = type; }
     }
 
+    /// <summary>Marks a static method (ServerHost) that runs when the server starts, e.g. to push notices on a timer.</summary>
+    [AttributeUsage(AttributeTargets.Method)]
+    public class OnStartAttribute : Attribute
+    {
+    }
+
     /// <summary>One client connection: reads the game's packets (type, total size, protobuf body) and answers them.</summary>
     public class Session
     {
         static readonly Dictionary<PacketType, MethodInfo> _handlers = FindHandlers();
-        static readonly object _stateLock = new object();
         readonly ServerHost _host;
         readonly TcpClient _client;
         readonly NetworkStream _stream;
@@ -91,7 +96,7 @@ namespace GameServer
             args[0] = this;
             if (ps.Length > 1)
                 args[1] = RuntimeTypeModel.Default.Deserialize(new MemoryStream(body), null, ps[1].ParameterType);
-            lock (_stateLock)
+            lock (State.Lock)
                 handler.Invoke(null, args);
         }
 

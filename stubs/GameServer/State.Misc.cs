@@ -19,6 +19,13 @@ namespace GameServer
         public t_mail_one mail;
     }
 
+    /// <summary>A past arena battle: what the record list shows and what its replay needs.</summary>
+    public class ArenaRecord
+    {
+        public p_arena_record info;
+        public p_battle_record battle;
+    }
+
     /// <summary>misc's part: tasks, daily activities, sign-in, Midas, shops, charge, names, mails and notices.</summary>
     public partial class State
     {
@@ -44,6 +51,16 @@ namespace GameServer
         public List<string> gm_notices = new List<string>();
         public int gm_notice_interval;
         public int random_seed = 1;
+        /// <summary>The time energy last grew by a point (role_energy_rule minutes a point, up to energy_max).</summary>
+        public int energy_time;
+        /// <summary>The arena: the other players (seeded), the player's rank (0 = not ranked yet: last), score, wins,
+        /// challenges left today, cooldown, resets bought today, defenders, records, the battle under way, the targets' offset.</summary>
+        public List<p_arena_player> arena_rivals = new List<p_arena_player>();
+        public int arena_rank, arena_score, arena_wins, arena_times = -1, arena_next_time, arena_time_resets, arena_times_resets;
+        public int arena_max_times = 5, arena_cooldown = 600, arena_win_score = 10, arena_num, arena_target, arena_seed, arena_offset;
+        public List<int> arena_defenders = new List<int>();
+        public List<int> arena_attackers = new List<int>();
+        public List<ArenaRecord> arena_records = new List<ArenaRecord>();
 
         Random _random;
         public Random Random { get { return _random ?? (_random = new Random(random_seed)); } }
@@ -65,6 +82,8 @@ namespace GameServer
             daily.Clear();
             todo_claimed.Clear();
             energy_buy_times = 0;
+            arena_times = arena_max_times;
+            arena_time_resets = arena_times_resets = 0;
             foreach (t_goods_shop_info shop in shops)
                 shop.refresh_times = 0;
         }
@@ -82,6 +101,21 @@ namespace GameServer
             daily[kind] = Daily(kind) + 1;
         }
 
+        /// <summary>Energy grows a point every role_energy_rule minutes up to energy_max (as the client's MyEnergyManager counts).</summary>
+        public void RegenEnergy()
+        {
+            GameConfigCollection game = Configs.Get<GameConfigCollection>("game");
+            int interval = LitJson.JsonMapper.ToObject<int[]>(game.GameConfigs["role_energy_rule"].Replace("\"", ""))[0] * 60;
+            if (energy_time == 0)
+                energy_time = Now;
+            int add = (Now - energy_time) / interval;
+            if (add <= 0)
+                return;
+            energy_time += add * interval;
+            if (player.energy < player.energy_max)
+                player.energy = Math.Min(player.energy + add, player.energy_max);
+        }
+
         /// <summary>Pays an amount of a currency (goods tids 1 coin, 2 gold, 3 tower coin, 4 arena coin); false if short.</summary>
         public bool Pay(int money, int amount)
         {
@@ -95,30 +129,17 @@ namespace GameServer
             return false;
         }
 
-        /// <summary>Grants an award: currencies, exp, energy and goods (tids 1..5 are currencies and energy).</summary>
+        /// <summary>Grants an award: currencies, exp, energy and goods (tids 1..5 are currencies and energy; Grant(tid, num) is adventure's).</summary>
         public p_player Grant(int coin, int gold, int exp, int power, IList<int> tids, IList<int> nums)
         {
             player.coin += coin;
             player.gold += gold;
             player.energy += power;
             if (exp > 0)
-                AddExp(exp);
+                MiscExp(exp);
             for (int i = 0; tids != null && i < tids.Count && i < nums.Count; i++)
                 Grant(tids[i], nums[i]);
             return player;
-        }
-
-        public void Grant(int tid, int num)
-        {
-            switch (tid)
-            {
-                case 1: player.coin += num; break;
-                case 2: player.gold += num; break;
-                case 3: player.coin_tower += num; break;
-                case 4: player.coin_arena += num; break;
-                case 5: player.energy += num; break;
-                default: AddGoods(tid, num); break;
-            }
         }
     }
 }

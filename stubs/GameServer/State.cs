@@ -9,6 +9,9 @@ namespace GameServer
     /// <summary>The one player's state. Each area adds its part (a partial class) and its seed file under data/state.</summary>
     public partial class State
     {
+        /// <summary>Held while a request is answered; a timer that changes the state takes it too.</summary>
+        public static readonly object Lock = new object();
+
         public p_player player = new p_player();
         public List<p_hero> heroes = new List<p_hero>();
         public List<p_hero_formation> formation = new List<p_hero_formation>();

@@ -31,6 +31,16 @@ public static class Game
         Player.Frames(2);
     }
 
+    /// <summary>Stops the server stand-ins (connections drop) and starts them again on the same ports from their seed.</summary>
+    public static void RestartServer(Action whileDown = null)
+    {
+        int http = Server.HttpPort, tcp = Server.TcpPort;
+        Server.Dispose();
+        if (whileDown != null)
+            whileDown();
+        Server = new ServerHost(ServerHost.DefaultData, http, tcp);
+    }
+
     public static Settings Settings(int httpPort, string persistent = null)
     {
         string cdn = "http://127.0.0.1:" + httpPort + "/";

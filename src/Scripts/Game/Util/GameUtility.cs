@@ -100,11 +100,18 @@ public static partial class GameUtil
     }
 
     /// <summary>
-    /// 创建下载资源的本地目录
+    /// 创建下载资源的本地目录（与随包资源相同的子目录，补丁按路径存放）
     /// </summary>
     public static void InitPersistentFolder()
     {
         Directory.CreateDirectory(NativePath.PersistentResPath);
+        if (Directory.Exists(NativePath.BasePath))
+        {
+            foreach (string folder in Directory.GetDirectories(NativePath.BasePath, "*", SearchOption.AllDirectories))
+            {
+                Directory.CreateDirectory(NativePath.PersistentResPath + folder.Substring(NativePath.BasePath.Length));
+            }
+        }
     }
 
     /// <summary>

@@ -16,13 +16,13 @@ public class MyUpdateManager : mySingleton <MyUpdateManager>{
         int curMajor = int.Parse(local[0]);
         int curMinor = int.Parse(local[1]);
         int curPatch = int.Parse(local[2]);
-        if (curLastMajor > curMajor || curLastMinor > curMinor)
+        if (curLastMajor > curMajor || (curLastMajor == curMajor && curLastMinor > curMinor))
         {//需要强制更新app
             GameInfo.UpType = UpDateType.AppForceUpdate;
         }
         else
         {//不需要强制更新
-            if (curLastPatch <= curPatch)
+            if (curLastPatch <= curPatch || curLastMajor < curMajor || curLastMinor < curMinor)
             {//已经是最新版本
                 GameInfo.UpType = UpDateType.None;
             }

@@ -1,0 +1,55 @@
+using System.IO;
+using GameServer;
+using Xunit;
+
+/// <summary>The version check against the gateway's version text, and the patches the loading queue downloads.</summary>
+public class UpdateTests
+{
+    public UpdateTests()
+    {
+        Game.Boot();
+    }
+
+    static string ServerVersion { get { return File.ReadAllText(Path.Combine(ServerHost.DefaultData, "gateway", "version.json")); } }
+
+    [Fact]
+    public void Update_TheLoadingQueueDownloadsTheNewerPatchesAndASecondStartNeedsNone()
+    {
+        Game.EnterTown();
+        Assert.True(File.Exists(NativePath.PersistentResPath + "sounds/mainbgm.unity3d"));
+        Assert.True(File.Exists(NativePath.PersistentResPath + "sounds/battlebgm.unity3d"));
+        Assert.Equal("1.0.2", SaveConfig.Get("Version"));
+        Assert.Equal(NativePath.PersistentPath, NativePath.GetRealResPath("sounds/mainbgm.unity3d"));
+
+        string version = GameInfo.Version;
+        GameUtil.LastVersion();
+        MyUpdateManager.Instance.InitConfig(ServerVersion);
+        Assert.Equal(UpDateType.None, GameInfo.UpType);
+        GameInfo.Version = version;
+    }
+
+    [Fact]
+    public void VersionCheck_NewerPatchUpdates_SameOrNewerLocalNeedsNothing_NewerServerAppForcesAnUpdate()
+    {
+        string version = GameInfo.Version;
+        UpDateType type = GameInfo.UpType;
+        string server = "{ \"lastversion\": \"1.5.2\", \"list\": [] }";
+        (string local, UpDateType expected)[] cases =
+        {
+            ("1.5.1", UpDateType.UpdateList),
+            ("1.5.2", UpDateType.None),
+            ("1.6.0", UpDateType.None),
+            ("2.0.0", UpDateType.None),
+            ("1.4.9", UpDateType.AppForceUpdate),
+            ("0.9.9", UpDateType.AppForceUpdate),
+        };
+        foreach (var c in cases)
+        {
+            GameInfo.Version = c.local;
+            MyUpdateManager.Instance.InitConfig(server);
+            Assert.True(c.expected == GameInfo.UpType, c.local + " against 1.5.2 gave " + GameInfo.UpType);
+        }
+        GameInfo.Version = version;
+        GameInfo.UpType = type;
+    }
+}
