@@ -65,7 +65,7 @@ public static class GameStart
     }
 
     /// <summary>
-    /// 第一次进入主城：主界面按当前界面层显示（信号里的编号是目标场景，这里看实际载入的场景）
+    /// 第一次进入主城：主界面按当前界面层显示，老玩家看每天的公告（信号里的编号是目标场景，这里看实际载入的场景）
     /// </summary>
     private static void OnLevelLoaded(int level)
     {
@@ -76,5 +76,9 @@ public static class GameStart
         MySystemManager.Instance.LevelLoadedSignal.Disconnect(OnLevelLoaded);
         mySingleton<MyUIManager>.Instance.UI_Control.UpdateCurrents();
         mySingleton<MyUIManager>.Instance.UpdateMaskAndMainMenu();
+
+        ServerNoticeDetector notice = new UnityEngine.GameObject("ServerNoticeDetector").AddComponent<ServerNoticeDetector>();
+        notice.IsNewComer = string.IsNullOrEmpty(mySingleton<PlayerInfo>.Instance.playerName);
+        notice.Detect();
     }
 }

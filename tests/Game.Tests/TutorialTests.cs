@@ -10,6 +10,7 @@ public class TutorialTests
     public TutorialTests()
     {
         Game.EnterTown();
+        System.Console.WriteLine("CTOR tutoring=" + Tutorials.IsTutoring() + " fin1=" + Tutorials.IsFinishedTutorial(1) + " vals=" + Game.Server.State.client_values.Count);
         // ends what runs and forgets the progress, so each test starts from a new player's tutorials
         while (Tutorials.IsTutoring())
             Tutorials.FinishTutorial();
@@ -81,8 +82,10 @@ public class TutorialTests
     [Fact]
     public void Events_NoMatchStartsNothing_FinishedTriggerIsSkipped_ClosedScreenRecreatesTriggers()
     {
+        System.Console.WriteLine("T1 tutoring=" + Tutorials.IsTutoring());
         Tutorials.SendEvent(TutorialEventType.NewEquip, 0);
         Player.Frames(3);
+        System.Console.WriteLine("T1b tutoring=" + Tutorials.IsTutoring());
         Assert.False(Tutorials.IsTutoring());
         Assert.False(Game.Active("ui_Story") || Game.Active("ui_Hand"));
 

@@ -113,9 +113,8 @@ namespace UnityEngine
 
     public class ParticleSystem : Component
     {
-        public bool isPlaying { get; private set; }
-        public void Play(bool withChildren) { isPlaying = true; }
-        public void Stop(bool withChildren) { isPlaying = false; }
+        public void Play(bool withChildren) { }
+        public void Stop(bool withChildren) { }
     }
 
     public class TextAsset : Object
@@ -129,8 +128,6 @@ namespace UnityEngine
     {
         public Bounds bounds = new Bounds(Vector3.zero, Vector3.one);
     }
-
-    public class Texture : Object { }
 
     public class Shader : Object
     {

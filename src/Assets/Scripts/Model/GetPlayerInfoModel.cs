@@ -6,7 +6,7 @@ namespace model
     using proto;
 
     /// <summary>
-    /// 玩家信息（11001 的回复，或其他回复里变化后的玩家）：更新玩家数据和主界面；第一次登录时进入主城
+    /// 玩家信息（11001 的回复，或其他回复里变化后的玩家）：更新玩家数据和主界面，升级时显示升级界面；第一次登录时进入主城
     /// </summary>
     public class GetPlayerInfoModel : Model
     {
@@ -36,8 +36,10 @@ namespace model
             }
             if (_player != null)
             {
-                int lastLevel = mySingleton<PlayerInfo>.Instance.level;
-                mySingleton<PlayerInfo>.Instance.SetData(_player);
+                PlayerInfo info = mySingleton<PlayerInfo>.Instance;
+                LevelupInfo last = new LevelupInfo { lv = info.level, energy = info.energy, energy_max = info.energy_max, hero_level = info.hero_level };
+                int lastLevel = info.level;
+                info.SetData(_player);
                 if (mySingleton<MyUIManager>.Instance.UI_Infos != null)
                 {
                     mySingleton<MyUIManager>.Instance.UI_Infos.UpdatePlayerInfo();
@@ -48,6 +50,11 @@ namespace model
                 }
                 if (lastLevel > 0 && _player.level > lastLevel)
                 {
+                    UILevelUp levelUp = mySingleton<MyUIManager>.Instance.UI_Control.ShowUI(UIConfig.ui_LevelUp) as UILevelUp;
+                    if (levelUp != null)
+                    {
+                        levelUp.ShowInfo(last, new LevelupInfo { lv = info.level, energy = info.energy, energy_max = info.energy_max, hero_level = info.hero_level });
+                    }
                     mySingleton<MyFeatureManager>.Instance.UpdateFeatures();
                 }
             }
