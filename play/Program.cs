@@ -1,5 +1,6 @@
 // The start's command loop: runs frames at wall-clock speed and takes typed commands from standard input,
-// so a file of commands can be piped in. Commands: show [path], tap <path>, type <path> <text>, wait <seconds>, quit.
+// so a file of commands can be piped in. Commands: show [path], tap <path>, press <path>, release <path>,
+// type <path> <text>, wait <seconds>, quit.
 using System;
 using System.Collections.Concurrent;
 using System.IO;
@@ -61,6 +62,12 @@ public static class Program
                 break;
             case "tap":
                 Start.Tap(parts[1]);
+                break;
+            case "press":
+                Start.Press(parts[1]);
+                break;
+            case "release":
+                Start.Release(parts[1]);
                 break;
             case "type":
                 Start.Type(parts[1], parts.Length > 2 ? parts[2] : "");

@@ -28,6 +28,7 @@ public static class Start
         Player.RegisterScene(GameStart.LoginScene, "scenes/launcher", "scenes/login");
         Player.RegisterScene(GameStart.LoadingScene, "scenes/loading");
         Player.RegisterScene(GameStart.CityScene, "scenes/city");
+        Player.RegisterScene(GameStart.BattleScene, "scenes/battle");
     }
 
     /// <summary>Applies the settings and loads scene 0.</summary>
@@ -67,10 +68,26 @@ public static class Start
 
     public static void Tap(string path)
     {
+        Button(path).SimulateClick();
+    }
+
+    /// <summary>A finger pressing on a button and staying, until Release.</summary>
+    public static void Press(string path)
+    {
+        Button(path).SimulateDown();
+    }
+
+    public static void Release(string path)
+    {
+        Button(path).SimulateUp();
+    }
+
+    static tk2dUIItem Button(string path)
+    {
         tk2dUIItem item = Find(path).GetComponent<tk2dUIItem>();
         if (item == null || !item.enabled)
             throw new ArgumentException(path + " is not a button");
-        item.SimulateClick();
+        return item;
     }
 
     public static void Type(string path, string text)

@@ -80,6 +80,7 @@ public class UIMidas : UIPopBase, ITutorialActivator
 	{
 		base.Dispose();
 		mySingleton<MyTutorialManager>.Instance.UnregisterTutorialUI(this);
+		MySystemManager.Instance.UpdateSignal.Disconnect(OnEffectUpdate);
 	}
 	#endregion
 

@@ -12,7 +12,7 @@ public static class GameStart
     public const int BattleScene = 3;
 
     /// <summary>
-    /// 登录后：经过加载场景（更新资源、读配置和图集、取玩家数据）进入主城；需要更新客户端时只提示更新
+    /// 登录后：经过加载场景（更新资源、读配置和图集、取玩家数据）进入主城，新玩家先进第一场战斗；需要更新客户端时只提示更新
     /// </summary>
     public static void EnterCity()
     {
@@ -33,7 +33,22 @@ public static class GameStart
         tasks.Add(new PreloadingAtlasTask());
         tasks.Add(new PreloadingDataTask());
         MySystemManager.Instance.LevelLoadedSignal.Connect(OnLevelLoaded);
-        Framework.LoadLevelAsync(CityScene, LoadingScene, tasks);
+        if (IsNewPlayer)
+        {
+            Framework.LoadLevelAsync(BattleScene, LoadingScene, tasks, new TaskQueue());
+        }
+        else
+        {
+            Framework.LoadLevelAsync(CityScene, LoadingScene, tasks);
+        }
+    }
+
+    /// <summary>
+    /// 新玩家（1级、没有经验）先打第一场战斗，再进主城
+    /// </summary>
+    public static bool IsNewPlayer
+    {
+        get { return mySingleton<PlayerInfo>.Instance.level <= 1 && mySingleton<PlayerInfo>.Instance.exp == 0; }
     }
 
     /// <summary>
@@ -75,7 +90,6 @@ public static class GameStart
         }
         MySystemManager.Instance.LevelLoadedSignal.Disconnect(OnLevelLoaded);
         mySingleton<MyUIManager>.Instance.UI_Control.UpdateCurrents();
-        mySingleton<MyUIManager>.Instance.UpdateMaskAndMainMenu();
 
         ServerNoticeDetector notice = new UnityEngine.GameObject("ServerNoticeDetector").AddComponent<ServerNoticeDetector>();
         notice.IsNewComer = string.IsNullOrEmpty(mySingleton<PlayerInfo>.Instance.playerName);

@@ -1,18 +1,24 @@
+using System;
 using proto;
 
 namespace GameServer
 {
-    // Temporary until the shared helpers exist (items: AddGoods, lead: AddExp).
+    // Player experience, until the lead's shared AddExp exists (adventure's AdventureExp uses it too).
     public partial class State
     {
-        void MiscExp(int exp)
+        /// <summary>Adds experience; each level takes exp_max (100 a level), and a new level raises the hero level cap
+        /// to the player's level and energy_max to its role_energy_max row.</summary>
+        public void MiscExp(int exp)
         {
+            int[] energyMax = LitJson.JsonMapper.ToObject<int[]>(Configs.Get<GameConfigCollection>("game").GameConfigs["role_energy_max"].Replace("\"", ""));
             player.exp += exp;
-            while (player.exp_max > 0 && player.exp >= player.exp_max)
+            while (player.exp_max > 0 && player.exp >= player.exp_max && player.level < GameUtility.MAX_ROLE_LEVEL)
             {
                 player.exp -= player.exp_max;
                 player.level++;
                 player.exp_max = player.level * 100;
+                player.hero_level = player.level;
+                player.energy_max = energyMax[Math.Min(player.level, energyMax.Length) - 1];
             }
         }
     }

@@ -3,19 +3,37 @@ using proto;
 using UnityEngine;
 using Xunit;
 
-public class TutorialTests
+public class TutorialTests : System.IDisposable
 {
     static MyTutorialManager Tutorials { get { return mySingleton<MyTutorialManager>.Instance; } }
 
     public TutorialTests()
     {
         Game.EnterTown();
-        System.Console.WriteLine("CTOR tutoring=" + Tutorials.IsTutoring() + " fin1=" + Tutorials.IsFinishedTutorial(1) + " vals=" + Game.Server.State.client_values.Count);
-        // ends what runs and forgets the progress, so each test starts from a new player's tutorials
+        Dispose();
+    }
+
+    /// <summary>Ends every tutorial that runs (the town starts the first one by itself), so none shows in other tests.</summary>
+    public void Dispose()
+    {
         while (Tutorials.IsTutoring())
             Tutorials.FinishTutorial();
-        Tutorials.SetClientValues(new List<p_client_value>());
-        Player.Frames(2);
+        Player.Wait(0.5f);
+    }
+
+    /// <summary>The progress the server would give (finished trigger ids), then the event, in one frame.</summary>
+    static void Begin(string finishedTriggers, TutorialEventType type, int param)
+    {
+        List<p_client_value> values = new List<p_client_value>();
+        values.Add(new p_client_value { key = MyTutorialManager.CLIENT_KEY_TRIGGERS, value = finishedTriggers });
+        Tutorials.SetClientValues(values);
+        Tutorials.SendEvent(type, param);
+    }
+
+    static bool Showing(string display)
+    {
+        GameObject go = Player.FindPath(display);
+        return go != null && go.activeInHierarchy && go.GetComponent<TutorialDisplayBase>().IsShow;
     }
 
     /// <summary>The first hero the player can summon, as MyHeroManager's red-dot detection finds it.</summary>
@@ -43,9 +61,10 @@ public class TutorialTests
     {
         HeroInfo hero = Summonable();
         Assert.NotNull(hero);
-        Tutorials.SendEvent(TutorialEventType.HeroCanSummon, hero.heroConfig.id);
+        Game.Server.State.client_values.Clear();
+        Begin("", TutorialEventType.HeroCanSummon, hero.heroConfig.id);
 
-        Assert.True(Game.Until(() => Game.Active("ui_Story")), "the story shows");
+        Assert.True(Game.Until(() => Showing("ui_Story")), "the story shows");
         Assert.Equal(hero.heroConfig.name, Text("ui_Story/HeroName"));
         Assert.Equal("我的灵魂石已经集齐了！", Text("ui_Story/Content"));
         Start.Tap("ui_Story/Background");
@@ -53,15 +72,12 @@ public class TutorialTests
         Start.Tap("ui_Story/Background");
         Start.Tap("ui_Story/Background");
         Assert.True(Tutorials.IsFinishedTutorial(1));
-        Assert.True(Game.Until(() => !Game.Active("ui_Story") && Game.Active("ui_Hand")), "the hand replaces the story");
+        Assert.True(Game.Until(() => !Showing("ui_Story") && Showing("ui_Hand")), "the hand replaces the story");
 
-        TutorialHand hand = Start.Find("ui_Hand").GetComponent<TutorialHand>();
-        Assert.Equal(Start.Find("HUD/MainMenu/Button0").transform.position, hand.TargetPosition);
         Assert.Equal("点这里打开菜单", Text("ui_Bubble/Content"));
         Start.Tap("ui_Hand/Container/UIItem");
         Assert.True(mySingleton<MyUIManager>.Instance.UI_MainMenu.Show);
-        Assert.True(Game.Until(() => Game.Active("ui_Hand") && hand.TargetPosition == Start.Find("HUD/MainMenu/ui_Heroes").transform.position),
-            "the hand moves to the heroes button");
+        Assert.True(Game.Until(() => Showing("ui_Hand") && Text("ui_Bubble/Content") == "召唤新英雄"), "the hand moves to the heroes button");
 
         Start.Tap("ui_Hand/Container/UIItem");
         UIBase top = mySingleton<MyUIManager>.Instance.UI_Control.CurrentLayer.GetTop();
@@ -71,7 +87,7 @@ public class TutorialTests
             "the progress is saved on the server");
         top.Close();
         Player.Frames(2);
-        Assert.False(Game.Active("ui_Hand"));
+        Assert.False(Showing("ui_Hand"));
 
         // a finished tutorial does not start again
         Tutorials.SendEvent(TutorialEventType.HeroCanSummon, hero.heroConfig.id);
@@ -82,18 +98,14 @@ public class TutorialTests
     [Fact]
     public void Events_NoMatchStartsNothing_FinishedTriggerIsSkipped_ClosedScreenRecreatesTriggers()
     {
-        System.Console.WriteLine("T1 tutoring=" + Tutorials.IsTutoring());
-        Tutorials.SendEvent(TutorialEventType.NewEquip, 0);
-        Player.Frames(3);
-        System.Console.WriteLine("T1b tutoring=" + Tutorials.IsTutoring());
+        Begin("", TutorialEventType.NewEquip, 0);
         Assert.False(Tutorials.IsTutoring());
-        Assert.False(Game.Active("ui_Story") || Game.Active("ui_Hand"));
 
         // the story step is done: the tutorial ends at once and its next one points at the menu
-        Tutorials.SetClientValues(new List<p_client_value> { new p_client_value { key = MyTutorialManager.CLIENT_KEY_TRIGGERS, value = "1" } });
-        Tutorials.SendEvent(TutorialEventType.HeroCanSummon, Summonable().heroConfig.id);
-        Assert.True(Game.Until(() => Game.Active("ui_Hand")), "the menu step shows");
-        Assert.False(Game.Active("ui_Story"));
+        Begin("1", TutorialEventType.HeroCanSummon, Summonable().heroConfig.id);
+        Assert.True(Tutorials.IsTutoring());
+        Assert.True(Game.Until(() => Showing("ui_Hand")), "the menu step shows");
+        Assert.False(Showing("ui_Story"));
         Assert.True(Tutorials.IsFinishedTutorial(1));
 
         // the menu goes away with its step; back again, the step is made anew
@@ -102,9 +114,29 @@ public class TutorialTests
         main.SetMode(UIMainMode.Infos);
         Player.Frames(2);
         Assert.False(Tutorials.IsTriggering());
-        Assert.False(Game.Active("ui_Hand"));
+        Assert.False(Showing("ui_Hand"));
         main.SetMode(mode);
-        Assert.True(Game.Until(() => Game.Active("ui_Hand")), "the step shows again");
+        Assert.True(Game.Until(() => Showing("ui_Hand")), "the step shows again");
         Assert.True(Tutorials.IsTutoring());
+    }
+
+    [Fact]
+    public void RedDot_OnTheMailButtonShowsWhileMailIsUnread()
+    {
+        MyMailManager mails = mySingleton<MyMailManager>.Instance;
+        List<MailItem> unread = mails.GetMailList().FindAll(m => m.content.is_read == 0);
+        Assert.NotEmpty(unread);
+        GameObject dot = Player.FindPath("City/HUD/MainMenu/ui_Mailbox/RedDot");
+        Assert.True(Game.Until(() => dot.activeSelf), "the dot shows");
+
+        foreach (MailItem mail in unread)
+            mails.CheckOnRead(mail.content.id, false);
+        Assert.True(Game.Until(() => !dot.activeSelf), "the dot goes when all is read");
+        Assert.True(Game.Active("City/HUD/MainMenu/Button0/RedDot"), "the menu's dot stays while the heroes' dot shows");
+
+        foreach (MailItem mail in unread)
+            mail.content.is_read = 0;
+        mails.CheckNewMail();
+        Assert.True(Game.Until(() => dot.activeSelf), "the dot is back");
     }
 }

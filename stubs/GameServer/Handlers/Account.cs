@@ -16,6 +16,7 @@ namespace GameServer
         [Handles(PacketType.GetPlayerInfo)]
         static void GetPlayerInfo(Session s)
         {
+            s.State.RegenEnergy();
             s.Reply(PacketType.GetPlayerInfo, new m_player_get_info_toc { player = s.State.player, server_time = State.Now });
         }
     }

@@ -9,7 +9,7 @@ namespace GameServer
     /// Rules from the dungeons collection: a win costs the dungeon's power in energy and gives its award in coin, its
     /// team_exp to the player and each hero of the formation, and every drop of its stages; elite and weekday dungeons
     /// allow `times` entries per round, a round is bought back with gold by reset_cost.</summary>
-    static class Adventure
+    public static class Adventure
     {
         const int Ok = 1, Fail = 0, NoCoin = 2, NoGold = 3, NoEnergy = 4, NoMaterials = 5, NoTimes = 6, LowLevel = 7, Claimed = 10;
 
@@ -325,16 +325,16 @@ namespace GameServer
 
         static List<DungeonInfo> Floors { get { return Dungeons.DungeonInfoList.FindAll(d => d.type == DungeonType.Tower); } }
 
-        /// <summary>The team guarding a floor: heroes of the heroes collection in turn, 3 + floor/2 of them,
-        /// their base attributes raised by 20% a floor; ids 90000 + floor * 10 + place.</summary>
+        /// <summary>The team guarding a floor: heroes of the heroes collection in turn, 2 + floor/2 of them (at most 6),
+        /// with 40% of their base attributes on the first floor and 15% more a floor; ids 90000 + floor * 10 + place.</summary>
         public static p_tower_team Team(int floor)
         {
             List<HeroConfig> configs = Configs.Get<HeroConfigCollection>("heroes").HeroConfigList;
             p_tower_team team = new p_tower_team { avatar = 1 + floor % 4, nick = "守卫" + floor, level = floor * 5 };
-            for (int k = 0; k < Math.Min(6, 3 + floor / 2) && configs.Count > 0; k++)
+            for (int k = 0; k < Math.Min(6, 2 + floor / 2) && configs.Count > 0; k++)
             {
                 HeroConfig c = configs[(floor + k) % configs.Count];
-                float f = 1f + 0.2f * (floor - 1);
+                float f = 0.4f + 0.15f * (floor - 1);
                 p_hero h = new p_hero
                 {
                     id = 90000 + floor * 10 + k, hero_tid = c.id, level = team.level, star = c.star, color = (int)c.color,
@@ -418,7 +418,7 @@ namespace GameServer
             s.Reply(PacketType.Tower_Battle_Info, reply);
         }
 
-        /// <summary>The chest of a won floor: the floor's award in coin and 10 tower coins a floor; then the next floor.</summary>
+        /// <summary>The chest of a won floor: the floor's award in coin and 10 tower coins a floor; then the next floor (past the last one all are passed).</summary>
         [Handles(PacketType.Tower_Open_Chest)]
         static void TowerChest(Session s)
         {
@@ -434,13 +434,8 @@ namespace GameServer
                 reply.goods_num.AddRange(new[] { floor.award, 10 * st.tower_index });
                 for (int i = 0; i < 2; i++)
                     st.Grant(reply.goods_tid[i], reply.goods_num[i]);
-                if (st.tower_index < Floors.Count)
-                {
-                    st.tower_index++;
-                    st.tower_state = 1;
-                }
-                else
-                    st.tower_state = 3;
+                st.tower_index++;
+                st.tower_state = 1;
                 reply.player.Add(st.player);
             }
             reply.stage_index = st.tower_index;

@@ -77,7 +77,8 @@ namespace GameServer
             GiftConfig gift = Game.GiftConfigList.Find(g => g.id == 100 + s.State.player.vip_level);
             int state = gift == null ? 0 : StateOf(s.State).vip_gift;
             Award(s, PacketType.PlayerGetVipGift, 0, state, gift != null ? gift.goods_id : null, gift != null ? gift.goods_num : null,
-                () => s.State.vip_gift_day = GameServer.State.Today);
+                () => { s.State.vip_gift_day = GameServer.State.Today; s.State.Count("vipgift"); });
+            Tasks.Changed(s);
         }
 
         [Handles(PacketType.ChargeFirstState)]

@@ -19,7 +19,7 @@ namespace GameServer
             p_goods_goods_info g = st.Goods(q.goods_id);
             GoodsConfig c = g == null ? null : State.GoodsConfig(g.goods_tid);
             m_hero_equip_toc r = new m_hero_equip_toc();
-            if (hero == null || c == null || c.type != GoodsType.Equip || (g.hero_id != 0 && g.hero_id != hero.id))
+            if (hero == null || c == null || c.type != GoodsType.Equip || c.subtype < 10 || c.subtype > 15 || (g.hero_id != 0 && g.hero_id != hero.id))
             {
                 s.Reply(PacketType.HeroEquipOn, r);
                 return;
@@ -116,6 +116,7 @@ namespace GameServer
             SkillLvConfigInfo now = skill == null ? null : skills.SkillLvConfigList.Find(x => x.id == skill.skill_id);
             SkillLvConfigInfo next = now == null || now.next_id == 0 ? null : skills.SkillLvConfigList.Find(x => x.id == now.next_id);
             m_hero_upgrade_skill_toc r = new m_hero_upgrade_skill_toc();
+            RegainSkillPoints(st);
             if (next == null || st.player.skill_point <= 0)
                 r.result = 0;
             else if (next.player_lv > hero.level)
@@ -124,8 +125,6 @@ namespace GameServer
                 r.result = 2;
             else
             {
-                if (st.player.skill_point >= SkillPointMax)
-                    st.player.skill_point_last_time = State.Now;
                 st.player.skill_point--;
                 skill.skill_id = next.id;
                 r.hero_change.Add(st.RefreshHero(hero));
@@ -145,12 +144,28 @@ namespace GameServer
 
         static int SkillPointMax { get { return GameInt("skill_point_max", 10); } }
 
+        /// <summary>Skill points come back one per skill_point_interval seconds up to the most (as the client counts them).</summary>
+        static void RegainSkillPoints(State st)
+        {
+            int interval = GameInt("skill_point_interval", 300), max = SkillPointMax;
+            p_player p = st.player;
+            if (p.skill_point >= max)
+                p.skill_point_last_time = State.Now;
+            else if (State.Now - p.skill_point_last_time >= interval)
+            {
+                int points = (State.Now - p.skill_point_last_time) / interval;
+                p.skill_point = Math.Min(max, p.skill_point + points);
+                p.skill_point_last_time = p.skill_point >= max ? State.Now : p.skill_point_last_time + points * interval;
+            }
+        }
+
         /// <summary>Skill points: as the box says, 10 gold fill them up to the most (skill_point_max).</summary>
         [Handles(PacketType.HeroBuySkillPoint)]
         static void BuySkillPoint(Session s)
         {
             State st = s.State;
             m_hero_buy_skill_point_toc r = new m_hero_buy_skill_point_toc();
+            RegainSkillPoints(st);
             if (st.player.skill_point >= SkillPointMax)
                 r.result = 0;
             else if (!st.Pay(2, 10))

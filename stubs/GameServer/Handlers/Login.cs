@@ -58,7 +58,8 @@ namespace GameServer
         [Handles(PacketType.PlayerEnergyInfo)]
         static void EnergyInfo(Session s)
         {
-            s.Reply(PacketType.PlayerEnergyInfo, new m_player_energy_info_toc { buy_times = s.State.energy_buy_times, last_refresh_time = State.Now });
+            s.State.RegenEnergy();
+            s.Reply(PacketType.PlayerEnergyInfo, new m_player_energy_info_toc { buy_times = s.State.energy_buy_times, last_refresh_time = s.State.energy_time });
         }
     }
 }

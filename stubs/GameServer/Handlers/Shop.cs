@@ -84,7 +84,7 @@ namespace GameServer
             {
                 s.State.Grant(slot.goods_tid, slot.num);
                 slot.num = 0;
-                s.State.Count("shop");
+                s.State.Count(request.shop_id == (int)ShopID.Arena ? "shop" : "shop_tower");
                 reply.result = 1;
                 reply.player.Add(s.State.player);
             }

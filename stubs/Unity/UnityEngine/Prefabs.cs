@@ -119,7 +119,8 @@ namespace UnityEngine
                     int index = i;
                     if (!type.IsArray)
                         list.Add(null);
-                    SetReference(c.gameObject, name + i, element, items[i], v => list[index] = v, state);
+                    if (items[i].Type != JTokenType.Null)
+                        SetReference(c.gameObject, name + i, element, items[i], v => list[index] = v, state);
                 }
                 set(list);
             }

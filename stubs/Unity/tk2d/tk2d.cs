@@ -82,18 +82,36 @@ public class tk2dUIItem : MonoBehaviour
     /// <summary>A touch on this item: down, up, click, release, as a finger would raise them.</summary>
     public void SimulateClick()
     {
-        Touch = new tk2dUITouch { position = transform.position };
-        Input.mousePosition = transform.position;
-        tk2dUIManager.Instance.Pressed();
-        if (OnDown != null) OnDown();
-        if (OnDownUIItem != null) OnDownUIItem(this);
-        if (OnUp != null) OnUp();
-        if (OnUpUIItem != null) OnUpUIItem(this);
+        SimulateDown();
+        Up();
         if (OnClick != null) OnClick();
         if (OnClickUIItem != null) OnClickUIItem(this);
         if (sendMessageTarget != null && !string.IsNullOrEmpty(SendMessageOnClickMethodName))
             sendMessageTarget.SendMessage(SendMessageOnClickMethodName, this);
         if (OnRelease != null) OnRelease();
+    }
+
+    /// <summary>A finger pressing on the item and staying (the start's press command).</summary>
+    public void SimulateDown()
+    {
+        Touch = new tk2dUITouch { position = transform.position };
+        Input.mousePosition = transform.position;
+        tk2dUIManager.Instance.Pressed();
+        if (OnDown != null) OnDown();
+        if (OnDownUIItem != null) OnDownUIItem(this);
+    }
+
+    /// <summary>The finger lifted after a press, without a click (the start's release command).</summary>
+    public void SimulateUp()
+    {
+        Up();
+        if (OnRelease != null) OnRelease();
+    }
+
+    void Up()
+    {
+        if (OnUp != null) OnUp();
+        if (OnUpUIItem != null) OnUpUIItem(this);
     }
 
     public void UpdateParent() { }

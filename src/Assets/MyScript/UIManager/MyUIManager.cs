@@ -118,13 +118,20 @@ public partial class MyUIManager : mySingleton<MyUIManager>
     }
 
     /// <summary>
-    /// 层级变化后：有界面打开时收起主菜单，并更新遮罩
+    /// 层级变化后：有界面打开时收起主菜单，回到主城时取消主菜单的选中按钮，并更新遮罩
     /// </summary>
     public void UpdateMaskAndMainMenu()
     {
-        if (UI_MainMenu != null && UI_Control != null && UI_Control.CurrentLayer != null && UI_Control.CurrentLayer.NumUI > 0)
+        if (UI_MainMenu != null && UI_Control != null && UI_Control.CurrentLayer != null)
         {
-            UI_MainMenu.Show = false;
+            if (UI_Control.CurrentLayer.NumUI > 0)
+            {
+                UI_MainMenu.Show = false;
+            }
+            else if (UI_Control.IsDefaultLayer)
+            {
+                UI_MainMenu.SetSelectedButton(null, false);
+            }
         }
         UpdateMainUIMask();
     }

@@ -208,6 +208,7 @@ public class UIControl : MonoBehaviour
             {
                 MyUIManager.Instance.UI_Main.SetMode(UIMainMode.Full);
             }
+            MyUIManager.Instance.UpdateMaskAndMainMenu();
         }
         else
         {

@@ -72,6 +72,9 @@ public partial class UIFactory : mySingleton<UIFactory>
         return go == null ? null : go.GetComponent<UIEffect>();
     }
 
+    /// <summary>
+    /// 特效用完：放回池中并隐藏
+    /// </summary>
     public void DestroyUIEffect(UIEffect effect)
     {
         Stack<UIEffect> pool;
@@ -82,6 +85,7 @@ public partial class UIFactory : mySingleton<UIFactory>
         }
         if (!pool.Contains(effect))
             pool.Push(effect);
+        effect.gameObject.SetActive(false);
     }
 
     /// <summary>

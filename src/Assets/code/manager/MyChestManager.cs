@@ -26,7 +26,8 @@ public class MyChestManager : mySingleton<MyChestManager>
     /// <returns></returns>
     public bool ChestFree(int id)
     {
-        return _chestInfos[id].ChestData.times == 0;
+        ChestInfo info;
+        return _chestInfos.TryGetValue(id, out info) && info.ChestData.times == 0;
     }
 
     /// <summary>

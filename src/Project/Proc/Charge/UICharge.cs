@@ -71,7 +71,7 @@ public class UICharge : UIPopBase, ITabbed
 
     public void SetTab(int index)
     {
-        if (IsActived)
+        if (IsActived || IsShow)
         {
             TabButton.SelectedIndex = index;
         }

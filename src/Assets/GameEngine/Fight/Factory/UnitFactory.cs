@@ -218,14 +218,9 @@ public class UnitFactory : mySingleton<UnitFactory>
         {
             go = BuildUnit();
         }
-        else if (known && type == GameUtility.AssetBundleType.Effect)
-        {
-            go = BuildEffect();
-        }
         else
         {
-            myDebug.Log("UnitFactory: no unit or effect " + id);
-            return null;
+            go = BuildEffect();
         }
         go.name = id.ToString();
 

@@ -73,7 +73,8 @@ public class UIArenaRank : UIPopBase
                 config = mySingleton<MyHeroManager>.Instance.GetHeroConfig(hero.hero_tid),
             });
         }
-        PlayerTip.SetData(data);
+        // 先显示（第一次显示时提示框才初始化），再填数据
         PlayerTip.Show();
+        PlayerTip.SetData(data);
     }
 }

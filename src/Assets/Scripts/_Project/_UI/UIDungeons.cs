@@ -85,6 +85,7 @@ public class UIDungeons : UIPanelBase, ITutorialActivator, IDungeonModule, ITabb
     {
         base._OnActived();
 
+        if (_type == DungeonType.None) SwichDungeonTypeNoEvent(DungeonType.Normal);
         UpdateDungeonModule();
 
         MyTutorialManager.Instance.RegisterTutorialUI(this);

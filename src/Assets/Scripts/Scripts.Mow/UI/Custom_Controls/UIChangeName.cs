@@ -8,9 +8,9 @@ public class UIChangeName : UIPopBase
     public tk2dUITextInputEx TextInput;
     public tk2dUIToggleButton ButtonToggleOk;
 
-    private string[] _firstnames;
-    private string[] _middlenames;
-    private string[] _surnames;
+    private static string[] _firstnames;
+    private static string[] _middlenames;
+    private static string[] _surnames;
 
     protected override void _Awake()
     {
@@ -19,6 +19,7 @@ public class UIChangeName : UIPopBase
         ButtonRandom.OnClickUIItem += OnButtonClick;
         TextInput.OnTextChange += OnTextChange;
 
+        if (_firstnames != null) return; // 名字库只读一次，读完就卸载了
         string originFirstnames = Regex.Unescape(mySingleton<MyConfigManager>.Instance.GetGameConfig("firstname"));
         string originMidnames = Regex.Unescape(mySingleton<MyConfigManager>.Instance.GetGameConfig("middlename"));
         string originSurnames = Regex.Unescape(mySingleton<MyConfigManager>.Instance.GetGameConfig("surname"));
