@@ -67,12 +67,20 @@ public static class Game
         return true;
     }
 
-    /// <summary>Logs in as the start does (account, server, enter) and waits for the town's HUD; once per run.</summary>
+    /// <summary>Logs in as the start does (account, server, enter) and waits for the town's HUD; once per run. Later calls
+    /// only make sure the connection is up (taking the reconnect box's OK if a test left it disconnected).</summary>
     public static void EnterTown()
     {
         Boot();
+        MyNetManager net = MyNetManager.Instance;
         if (Application.loadedLevel == GameStart.CityScene)
+        {
+            if (Until(() => net.NetClient.p_IsConnected && net.isLoginConnect || Active("StaticGameUI/FatalMessage"), 2f)
+                && Active("StaticGameUI/FatalMessage"))
+                Start.Tap("StaticGameUI/FatalMessage/Button");
+            Assert.True(Until(() => net.NetClient.p_IsConnected && net.isLoginConnect && net.BufferIsEmpty), "connected to the server");
             return;
+        }
         Assert.True(Until(() => Active("LoginScene/UILogin")), "the account popup shows");
         Start.Type("UILogin/Account", "tester");
         Start.Tap("UILogin/Login");

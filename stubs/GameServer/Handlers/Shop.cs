@@ -79,7 +79,7 @@ namespace GameServer
             if (slot == null || slot.num == 0)
                 reply.result = 0;
             else if (!s.State.Pay(slot.price_type, slot.price))
-                reply.result = slot.price_type == 1 ? 2 : slot.price_type == 2 ? 3 : 5;
+                reply.result = slot.price_type == 1 ? 2 : slot.price_type == 2 ? 3 : slot.price_type == 4 ? 11 : 12;
             else
             {
                 s.State.Grant(slot.goods_tid, slot.num);

@@ -86,7 +86,7 @@ namespace control
             }, false);
         }
 
-        partial void CoreReplies(PacketType type, ref Model model)
+        protected override void Replies(PacketType type, ref Model model)
         {
             if (type == PacketType.CheckAccount)
             {

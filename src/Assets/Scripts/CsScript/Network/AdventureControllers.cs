@@ -44,7 +44,7 @@ namespace control
             Net.Send((ushort)PacketType.Dungeon_ChestOpen, new proto.m_dungeon_treasure_open_tos { treasure_id = chestId });
         }
 
-        partial void AdventureReplies(PacketType type, ref Model model)
+        protected override void Replies(PacketType type, ref Model model)
         {
             switch (type)
             {
@@ -128,7 +128,7 @@ namespace control
             Net.Send((ushort)PacketType.Tower_Reset, new proto.m_tower_reset_tos());
         }
 
-        partial void AdventureReplies(PacketType type, ref Model model)
+        protected override void Replies(PacketType type, ref Model model)
         {
             switch (type)
             {

@@ -75,7 +75,7 @@ namespace control
             Net.Send((ushort)PacketType.Arena_RankPlayer, new proto.m_arena_rank_player_tos { id = playerId });
         }
 
-        partial void MiscReplies(PacketType type, ref Model model)
+        protected override void Replies(PacketType type, ref Model model)
         {
             switch (type)
             {

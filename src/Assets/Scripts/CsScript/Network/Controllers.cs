@@ -5,7 +5,7 @@ namespace control
 {
     /// <summary>
     /// 控制器：发送请求，并为收到的包创建对应的Model。
-    /// 每个功能区在自己的分部类里实现发送方法和 *Replies 分部方法。
+    /// 各功能区在自己的分部类里写发送方法和回复的映射。
     /// </summary>
     public abstract class Controller
     {
@@ -26,56 +26,28 @@ namespace control
         protected static MyNetManager Net { get { return mySingleton<MyNetManager>.Instance; } }
     }
 
-    public partial class AuthController : Controller
-    {
-        protected override void Replies(PacketType type, ref Model model)
-        {
-            CoreReplies(type, ref model);
-            AdventureReplies(type, ref model);
-            ItemsReplies(type, ref model);
-            MiscReplies(type, ref model);
-            TutorialReplies(type, ref model);
-        }
+    /// 只有一个功能区映射回复的控制器：在该功能区的文件里重写 Replies
+    public partial class AuthController : Controller { }
+    public partial class HeroController : Controller { }
+    public partial class DungeonController : Controller { }
+    public partial class TaskController : Controller { }
+    public partial class MailController : Controller { }
+    public partial class TowerController : Controller { }
+    public partial class SkillController : Controller { }
+    public partial class TodolistController : Controller { }
+    public partial class ArenaController : Controller { }
 
-        partial void CoreReplies(PacketType type, ref Model model);
-        partial void AdventureReplies(PacketType type, ref Model model);
-        partial void ItemsReplies(PacketType type, ref Model model);
-        partial void MiscReplies(PacketType type, ref Model model);
-        partial void TutorialReplies(PacketType type, ref Model model);
-    }
-
+    /// 几个功能区都映射回复的控制器：每个功能区实现自己的分部方法
     public partial class PlayerController : Controller
     {
         protected override void Replies(PacketType type, ref Model model)
         {
             CoreReplies(type, ref model);
-            AdventureReplies(type, ref model);
-            ItemsReplies(type, ref model);
             MiscReplies(type, ref model);
             TutorialReplies(type, ref model);
         }
 
         partial void CoreReplies(PacketType type, ref Model model);
-        partial void AdventureReplies(PacketType type, ref Model model);
-        partial void ItemsReplies(PacketType type, ref Model model);
-        partial void MiscReplies(PacketType type, ref Model model);
-        partial void TutorialReplies(PacketType type, ref Model model);
-    }
-
-    public partial class HeroController : Controller
-    {
-        protected override void Replies(PacketType type, ref Model model)
-        {
-            CoreReplies(type, ref model);
-            AdventureReplies(type, ref model);
-            ItemsReplies(type, ref model);
-            MiscReplies(type, ref model);
-            TutorialReplies(type, ref model);
-        }
-
-        partial void CoreReplies(PacketType type, ref Model model);
-        partial void AdventureReplies(PacketType type, ref Model model);
-        partial void ItemsReplies(PacketType type, ref Model model);
         partial void MiscReplies(PacketType type, ref Model model);
         partial void TutorialReplies(PacketType type, ref Model model);
     }
@@ -84,161 +56,15 @@ namespace control
     {
         protected override void Replies(PacketType type, ref Model model)
         {
-            CoreReplies(type, ref model);
-            AdventureReplies(type, ref model);
             ItemsReplies(type, ref model);
+            AdventureReplies(type, ref model);
             MiscReplies(type, ref model);
-            TutorialReplies(type, ref model);
         }
 
-        partial void CoreReplies(PacketType type, ref Model model);
-        partial void AdventureReplies(PacketType type, ref Model model);
         partial void ItemsReplies(PacketType type, ref Model model);
-        partial void MiscReplies(PacketType type, ref Model model);
-        partial void TutorialReplies(PacketType type, ref Model model);
-    }
-
-    public partial class DungeonController : Controller
-    {
-        protected override void Replies(PacketType type, ref Model model)
-        {
-            CoreReplies(type, ref model);
-            AdventureReplies(type, ref model);
-            ItemsReplies(type, ref model);
-            MiscReplies(type, ref model);
-            TutorialReplies(type, ref model);
-        }
-
-        partial void CoreReplies(PacketType type, ref Model model);
         partial void AdventureReplies(PacketType type, ref Model model);
-        partial void ItemsReplies(PacketType type, ref Model model);
         partial void MiscReplies(PacketType type, ref Model model);
-        partial void TutorialReplies(PacketType type, ref Model model);
-    }
-
-    public partial class TaskController : Controller
-    {
-        protected override void Replies(PacketType type, ref Model model)
-        {
-            CoreReplies(type, ref model);
-            AdventureReplies(type, ref model);
-            ItemsReplies(type, ref model);
-            MiscReplies(type, ref model);
-            TutorialReplies(type, ref model);
-        }
-
-        partial void CoreReplies(PacketType type, ref Model model);
-        partial void AdventureReplies(PacketType type, ref Model model);
-        partial void ItemsReplies(PacketType type, ref Model model);
-        partial void MiscReplies(PacketType type, ref Model model);
-        partial void TutorialReplies(PacketType type, ref Model model);
-    }
-
-    public partial class MailController : Controller
-    {
-        protected override void Replies(PacketType type, ref Model model)
-        {
-            CoreReplies(type, ref model);
-            AdventureReplies(type, ref model);
-            ItemsReplies(type, ref model);
-            MiscReplies(type, ref model);
-            TutorialReplies(type, ref model);
-        }
-
-        partial void CoreReplies(PacketType type, ref Model model);
-        partial void AdventureReplies(PacketType type, ref Model model);
-        partial void ItemsReplies(PacketType type, ref Model model);
-        partial void MiscReplies(PacketType type, ref Model model);
-        partial void TutorialReplies(PacketType type, ref Model model);
-    }
-
-    public partial class TowerController : Controller
-    {
-        protected override void Replies(PacketType type, ref Model model)
-        {
-            CoreReplies(type, ref model);
-            AdventureReplies(type, ref model);
-            ItemsReplies(type, ref model);
-            MiscReplies(type, ref model);
-            TutorialReplies(type, ref model);
-        }
-
-        partial void CoreReplies(PacketType type, ref Model model);
-        partial void AdventureReplies(PacketType type, ref Model model);
-        partial void ItemsReplies(PacketType type, ref Model model);
-        partial void MiscReplies(PacketType type, ref Model model);
-        partial void TutorialReplies(PacketType type, ref Model model);
-    }
-
-    public partial class SkillController : Controller
-    {
-        protected override void Replies(PacketType type, ref Model model)
-        {
-            CoreReplies(type, ref model);
-            AdventureReplies(type, ref model);
-            ItemsReplies(type, ref model);
-            MiscReplies(type, ref model);
-            TutorialReplies(type, ref model);
-        }
-
-        partial void CoreReplies(PacketType type, ref Model model);
-        partial void AdventureReplies(PacketType type, ref Model model);
-        partial void ItemsReplies(PacketType type, ref Model model);
-        partial void MiscReplies(PacketType type, ref Model model);
-        partial void TutorialReplies(PacketType type, ref Model model);
-    }
-
-    public partial class TodolistController : Controller
-    {
-        protected override void Replies(PacketType type, ref Model model)
-        {
-            CoreReplies(type, ref model);
-            AdventureReplies(type, ref model);
-            ItemsReplies(type, ref model);
-            MiscReplies(type, ref model);
-            TutorialReplies(type, ref model);
-        }
-
-        partial void CoreReplies(PacketType type, ref Model model);
-        partial void AdventureReplies(PacketType type, ref Model model);
-        partial void ItemsReplies(PacketType type, ref Model model);
-        partial void MiscReplies(PacketType type, ref Model model);
-        partial void TutorialReplies(PacketType type, ref Model model);
-    }
-
-    public partial class ArenaController : Controller
-    {
-        protected override void Replies(PacketType type, ref Model model)
-        {
-            CoreReplies(type, ref model);
-            AdventureReplies(type, ref model);
-            ItemsReplies(type, ref model);
-            MiscReplies(type, ref model);
-            TutorialReplies(type, ref model);
-        }
-
-        partial void CoreReplies(PacketType type, ref Model model);
-        partial void AdventureReplies(PacketType type, ref Model model);
-        partial void ItemsReplies(PacketType type, ref Model model);
-        partial void MiscReplies(PacketType type, ref Model model);
-        partial void TutorialReplies(PacketType type, ref Model model);
     }
 }
 
-public partial class ChatController : control.Controller
-{
-    protected override void Replies(mypacket.PacketType type, ref model.Model model)
-    {
-        CoreReplies(type, ref model);
-        AdventureReplies(type, ref model);
-        ItemsReplies(type, ref model);
-        MiscReplies(type, ref model);
-        TutorialReplies(type, ref model);
-    }
-
-    partial void CoreReplies(mypacket.PacketType type, ref model.Model model);
-    partial void AdventureReplies(mypacket.PacketType type, ref model.Model model);
-    partial void ItemsReplies(mypacket.PacketType type, ref model.Model model);
-    partial void MiscReplies(mypacket.PacketType type, ref model.Model model);
-    partial void TutorialReplies(mypacket.PacketType type, ref model.Model model);
-}
+public partial class ChatController : control.Controller { }

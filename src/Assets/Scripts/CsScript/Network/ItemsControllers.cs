@@ -28,7 +28,7 @@ namespace control
             Net.Send((ushort)PacketType.HeroUseCard, new proto.m_hero_use_card_tos { goods_id = goodsId, goods_tid = typeId });
         }
 
-        partial void ItemsReplies(PacketType type, ref Model model)
+        protected override void Replies(PacketType type, ref Model model)
         {
             switch (type)
             {
@@ -69,7 +69,7 @@ namespace control
             Net.Send((ushort)PacketType.HeroBuySkillPoint);
         }
 
-        partial void ItemsReplies(PacketType type, ref Model model)
+        protected override void Replies(PacketType type, ref Model model)
         {
             switch (type)
             {

@@ -18,7 +18,7 @@ namespace control
             Net.Send((ushort)PacketType.Mail_Attachments, new proto.m_mail_get_attachment_tos { id = id });
         }
 
-        partial void MiscReplies(PacketType type, ref Model model)
+        protected override void Replies(PacketType type, ref Model model)
         {
             switch (type)
             {
@@ -44,7 +44,7 @@ namespace control
 /// </summary>
 public partial class ChatController
 {
-    partial void MiscReplies(mypacket.PacketType type, ref model.Model model)
+    protected override void Replies(mypacket.PacketType type, ref model.Model model)
     {
         switch (type)
         {

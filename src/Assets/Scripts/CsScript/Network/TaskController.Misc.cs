@@ -18,7 +18,7 @@ namespace control
             Net.Send((ushort)PacketType.Task_Finish, new proto.m_task_finish_tos { task_id = taskId });
         }
 
-        partial void MiscReplies(PacketType type, ref Model model)
+        protected override void Replies(PacketType type, ref Model model)
         {
             switch (type)
             {
@@ -50,7 +50,7 @@ namespace control
             Net.Send((ushort)PacketType.Todolist_Finish, new proto.m_daily_activity_finish_tos { activity_id = activityId });
         }
 
-        partial void MiscReplies(PacketType type, ref Model model)
+        protected override void Replies(PacketType type, ref Model model)
         {
             switch (type)
             {

@@ -3,7 +3,7 @@ using proto;
 
 namespace GameServer
 {
-    // Player experience, until the lead's shared AddExp exists (adventure's AdventureExp uses it too).
+    // Player experience and level-up (misc's awards and adventure's AdventureExp use it).
     public partial class State
     {
         /// <summary>Adds experience; each level takes exp_max (100 a level), and a new level raises the hero level cap
