@@ -1,7 +1,7 @@
 using Misc.Core.Tasks;
 
 /// <summary>
-/// 配置读完后：初始化各管理器，取玩家的英雄、阵容、物品、关卡、宝箱、邮件和体力，收到回复后完成
+/// 配置读完后：初始化各管理器，取玩家的英雄、阵容、物品、关卡、宝箱、邮件、体力、签到、任务和每日活动，收到回复后完成
 /// </summary>
 public class PreloadingDataTask : TaskBase
 {
@@ -23,6 +23,9 @@ public class PreloadingDataTask : TaskBase
         net.dungeonController.GetChestState();
         net.mailController.GetMailList();
         net.playerController.GetEnergyInfo();
+        net.playerController.GetSignInfo();
+        net.taskController.GetTaskList();
+        net.todolistController.GetList();
         _sent = true;
     }
 
