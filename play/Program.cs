@@ -1,6 +1,6 @@
 // The start's command loop: runs frames at wall-clock speed and takes typed commands from standard input,
 // so a file of commands can be piped in. Commands: show [path], tap <path>, press <path>, release <path>,
-// type <path> <text>, wait <seconds>, quit.
+// swipe <path> <dx> <dy>, type <path> <text>, wait <seconds>, quit.
 using System;
 using System.Collections.Concurrent;
 using System.IO;
@@ -52,6 +52,11 @@ public static class Program
         }
     }
 
+    static float Number(string text)
+    {
+        return float.Parse(text, System.Globalization.CultureInfo.InvariantCulture);
+    }
+
     static void Run(string command)
     {
         string[] parts = command.Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
@@ -69,11 +74,15 @@ public static class Program
             case "release":
                 Start.Release(parts[1]);
                 break;
+            case "swipe":
+                string[] delta = parts[2].Split(' ');
+                Start.Swipe(parts[1], Number(delta[0]), Number(delta[1]));
+                break;
             case "type":
                 Start.Type(parts[1], parts.Length > 2 ? parts[2] : "");
                 break;
             case "wait":
-                Player.Wait(float.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture));
+                Player.Wait(Number(parts[1]));
                 break;
             default:
                 throw new ArgumentException("unknown command " + parts[0]);

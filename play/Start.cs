@@ -82,6 +82,14 @@ public static class Start
         Button(path).SimulateUp();
     }
 
+    /// <summary>A finger pressing on a button, moving by (dx, dy) on the screen and lifting.</summary>
+    public static void Swipe(string path, float dx, float dy)
+    {
+        tk2dUIItem item = Button(path);
+        item.SimulateDown();
+        item.SimulateUp(new Vector2(dx, dy));
+    }
+
     static tk2dUIItem Button(string path)
     {
         tk2dUIItem item = Find(path).GetComponent<tk2dUIItem>();

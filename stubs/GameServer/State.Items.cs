@@ -34,6 +34,9 @@ namespace GameServer
             return n;
         }
 
+        // a goods id is never given twice, as the client keeps a record's type by its id
+        int _lastGoodsId;
+
         /// <summary>Adds goods: equipment and hero cards one record each, the rest stacked up to max_overlap. Returns the new or changed records.</summary>
         public List<p_goods_goods_info> AddGoods(int tid, int num)
         {
@@ -54,10 +57,9 @@ namespace GameServer
             }
             while (num > 0)
             {
-                int id = 1;
                 foreach (p_goods_goods_info x in goods)
-                    id = Math.Max(id, x.goods_id + 1);
-                p_goods_goods_info g = new p_goods_goods_info { goods_id = id, goods_tid = tid, num = Math.Min(num, max), star = 1 };
+                    _lastGoodsId = Math.Max(_lastGoodsId, x.goods_id);
+                p_goods_goods_info g = new p_goods_goods_info { goods_id = ++_lastGoodsId, goods_tid = tid, num = Math.Min(num, max), star = 1 };
                 num -= g.num;
                 goods.Add(g);
                 changed.Add(g);

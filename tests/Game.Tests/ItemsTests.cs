@@ -24,7 +24,11 @@ public class ItemsTests : IDisposable
         EndTutorials();
         CloseAll();
         lock (SState.Lock)
+        {
+            // hero cards drawn from chests by other tests would show their reveal at each goods list
+            St.goods.RemoveAll(g => Goods.GetGoodsConfig(g.goods_tid).type == GoodsType.HeroCard);
             _saved = JsonConvert.SerializeObject(new object[] { St.player, St.heroes, St.goods });
+        }
     }
 
     /// <summary>Closes what the test opened and gives the player back the state it had (money, level, heroes, goods).</summary>
@@ -144,7 +148,8 @@ public class ItemsTests : IDisposable
                 St.RefreshHero(h);
         MyNetManager.Instance.heroController.GetHeroList();
         MyNetManager.Instance.goodsController.GetGoodsList(GoodsLocation.Backpack);
-        Assert.True(Game.Until(InSync), "the client has the server's heroes and goods");
+        Assert.True(Game.Until(() => MyNetManager.Instance.BufferIsEmpty && InSync()), "the client has the server's heroes and goods");
+        Player.Frames(2);
     }
 
     static void SetPlayer(int level, int vip, int coin = 100000)

@@ -104,6 +104,13 @@ public class tk2dUIItem : MonoBehaviour
     /// <summary>The finger lifted after a press, without a click (the start's release command).</summary>
     public void SimulateUp()
     {
+        SimulateUp(Vector2.zero);
+    }
+
+    /// <summary>The finger lifted after moving by this much on the screen (the start's swipe command).</summary>
+    public void SimulateUp(Vector2 moved)
+    {
+        Touch = new tk2dUITouch { position = Touch.position + moved };
         Up();
         if (OnRelease != null) OnRelease();
     }

@@ -133,7 +133,7 @@ namespace MyNet
                     int read = _stream.Read(more, 0, available);
                     Append(more, read);
                 }
-                else if (_client.Client.Poll(0, SelectMode.SelectRead))
+                else if (_client.Client.Poll(0, SelectMode.SelectRead) && _client.Available == 0)
                 {
                     Disconnect(2, true);
                     return;
