@@ -593,6 +593,32 @@ public class AdventureTests : IDisposable
         Assert.Equal(50, St.player.gold);
     }
 
+    /// <summary>Draws the last goods of each pool: the gold chest's last is a hero card.</summary>
+    class LastPick : System.Random { public override int Next(int max) { return max - 1; } }
+
+    [Fact]
+    public void Chest_AHeroCardDrawnShowsItsRevealAndIsUsed()
+    {
+        Server(s =>
+        {
+            s.chests.Clear();
+            s.chests.Add(new t_goods_treasurebox_info { box_id = 2, free_next_time = SState.Now + 3600 });
+            s.goods.RemoveAll(g => g.goods_tid == 605);
+            typeof(SState).GetField("_random", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(s, new LastPick());
+        });
+        Tap("Earth/ui_Chest");
+        UIChestItem goldBox = Shows<UIChest>().GetComponentsInChildren<UIChestItem>().Single(c => c.ChestID == 2);
+        Tap(goldBox.ButtonOpen);
+        Tap(goldBox.ButtonTimes1);
+        UICardAcquired card = Shows<UICardAcquired>();
+        Assert.Equal(605, card.Current.TypeId);
+        Tap(card.SimulateItem);
+        Assert.True(Game.Until(() => card.HeroContainer.activeSelf || card.StoneContainer.activeSelf), "the card turns into its hero or stones");
+        lock (SState.Lock)
+            Assert.DoesNotContain(St.goods, g => g.goods_tid == 605);
+        Server(s => typeof(SState).GetField("_random", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(s, null));
+    }
+
     [Fact]
     public void ChestRules_FreeAvailableWhenTheTimeHasComeAndFreeDrawsAreLeft()
     {

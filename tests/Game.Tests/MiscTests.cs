@@ -657,12 +657,15 @@ public class MiscTests : IDisposable
         UIEmbattle embattle = null;
         Assert.True(Game.Until(() => (embattle = UnityEngine.Object.FindObjectOfType<UIEmbattle>()) != null && embattle.Content.Items.Count > 0), "the formation opens");
         Player.Wait(0.5f);
+        Assert.All(embattle.Content.Items, hero => Assert.False(((UIEmbattleHero)hero).DeadText.gameObject.activeSelf));
         foreach (UIGridItem hero in embattle.Content.Items.ToList())
             Tap(((UIEmbattleHero)hero).UIItem);
         Tap(embattle.StartButton);
+        int errors = Player.Errors.Count;
         Assert.True(Game.Until(() => Application.loadedLevel == GameStart.BattleScene, 30), "the battle starts");
         Assert.Equal(tries - 1, St.arena_times);
         Assert.True(Game.Until(() => UnityEngine.Object.FindObjectOfType<UIBattleSucc>() != null || UnityEngine.Object.FindObjectOfType<UIBattleFail>() != null, 120), "the battle ends on its result screen");
+        Assert.Empty(Player.Errors.Skip(errors));
         Assert.NotNull(UnityEngine.Object.FindObjectOfType<UIBattleSucc>());
         Assert.True(Game.Until(() => mySingleton<MyArenaManager>.Instance.GetArenaState().rank == targetRank), "the player takes the rank");
         Assert.Equal(targetRank, St.arena_rank);

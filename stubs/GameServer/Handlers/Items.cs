@@ -85,7 +85,8 @@ namespace GameServer
         static void UseCard(Session s, m_hero_use_card_tos q)
         {
             State st = s.State;
-            p_goods_goods_info g = st.Goods(q.goods_id);
+            // a card just drawn from a chest is sent without its goods id
+            p_goods_goods_info g = q.goods_id != 0 ? st.Goods(q.goods_id) : st.goods.Find(x => x.goods_tid == q.goods_tid && x.hero_id == 0 && x.num > 0);
             GoodsConfig c = g == null ? null : State.GoodsConfig(g.goods_tid);
             m_hero_use_card_toc r = new m_hero_use_card_toc { goods_id = q.goods_id, card_goods_tid = q.goods_tid };
             HeroConfig hc = c == null || c.type != GoodsType.HeroCard ? null : State.HeroConfig(c.other_data);

@@ -248,6 +248,7 @@ public class ArrowsEffect : RepeatSkillEffect
     public void ShowArrows(Hero hero, Hero target, SkillLvConfigInfo skill, EffectUnit.EffectEndHandler handler)
     {
         transform.localPosition = new Vector3(target.DefaultPosition.x, 0f, transform.localPosition.z);
+        _skill = skill;
         BeginRepeat(hero, skill, handler, Interval);
     }
 
