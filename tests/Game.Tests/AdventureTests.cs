@@ -599,11 +599,15 @@ public class AdventureTests : IDisposable
     [Fact]
     public void Chest_AHeroCardDrawnShowsItsRevealAndIsUsed()
     {
+        bool owned = false;
+        int stones = 0;
         Server(s =>
         {
             s.chests.Clear();
             s.chests.Add(new t_goods_treasurebox_info { box_id = 2, free_next_time = SState.Now + 3600 });
             s.goods.RemoveAll(g => g.goods_tid == 605);
+            owned = s.heroes.Exists(h => h.hero_tid == 5);
+            stones = s.CountGoods(505);
             typeof(SState).GetField("_random", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(s, new LastPick());
         });
         Tap("Earth/ui_Chest");
@@ -616,7 +620,18 @@ public class AdventureTests : IDisposable
         Assert.True(Game.Until(() => card.HeroContainer.activeSelf || card.StoneContainer.activeSelf), "the card turns into its hero or stones");
         lock (SState.Lock)
             Assert.DoesNotContain(St.goods, g => g.goods_tid == 605);
-        Server(s => typeof(SState).GetField("_random", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(s, null));
+        Server(s =>
+        {
+            typeof(SState).GetField("_random", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(s, null);
+            if (!owned)
+                s.heroes.RemoveAll(h => h.hero_tid == 5);
+            s.goods.RemoveAll(g => g.goods_tid == 505);
+            if (stones > 0)
+                s.AddGoods(505, stones);
+        });
+        MyNetManager.Instance.heroController.GetHeroList();
+        MyNetManager.Instance.goodsController.GetGoodsList(GoodsLocation.Backpack);
+        Assert.True(Game.Until(() => MyNetManager.Instance.BufferIsEmpty));
     }
 
     [Fact]
