@@ -24,24 +24,14 @@ public class AdventureTests : IDisposable
 
     public void Dispose()
     {
-        while (mySingleton<MyTutorialManager>.Instance.IsTutoring())
-            mySingleton<MyTutorialManager>.Instance.FinishTutorial();
+        Game.EndTutorials();
         Time.timeScale = 1;
         if (Application.loadedLevel != GameStart.CityScene)
         {
             (mySingleton<MyUIManager>.Instance.UI_Control.ShowUI(UIConfig.ui_Loading) as UILoading).LoadScene(GameStart.CityScene, null);
             BackToTown(null);
         }
-        UIControl control = mySingleton<MyUIManager>.Instance.UI_Control;
-        for (int i = 0; i < 20 && (control.CurrentLayer.NumUI > 0 || !control.IsDefaultLayer); i++)
-        {
-            UIBase top = control.CurrentLayer.GetTop();
-            if (top != null)
-                top.Close();
-            else
-                control.RemoveLayer();
-            Player.Wait(0.3f);
-        }
+        Game.CloseScreens();
         if (mySingleton<MyUIManager>.Instance.UI_MessageBox.gameObject.activeSelf)
             Start.Tap("MessageBox/ButtonCancel");
         Player.Frames(2);

@@ -89,6 +89,28 @@ public static class Game
         Assert.True(Until(() => Active("City/HUD/Infos")), "the town's HUD shows");
     }
 
+    /// <summary>Ends every tutorial that runs (the town starts the first one by itself), so none shows in the next test.</summary>
+    public static void EndTutorials()
+    {
+        while (mySingleton<MyTutorialManager>.Instance.IsTutoring())
+            mySingleton<MyTutorialManager>.Instance.FinishTutorial();
+    }
+
+    /// <summary>Closes every open screen as its close button would, top first.</summary>
+    public static void CloseScreens()
+    {
+        UIControl control = mySingleton<MyUIManager>.Instance.UI_Control;
+        for (int i = 0; i < 20 && (control.CurrentLayer.NumUI > 0 || !control.IsDefaultLayer); i++)
+        {
+            UIBase top = control.CurrentLayer.GetTop();
+            if (top != null)
+                top.Close();
+            else
+                control.RemoveLayer();
+            Player.Wait(0.3f);
+        }
+    }
+
     public static bool Active(string path)
     {
         GameObject go = Player.FindPath(path);

@@ -21,7 +21,7 @@ public class ItemsTests : IDisposable
     public ItemsTests()
     {
         Game.EnterTown();
-        EndTutorials();
+        Game.EndTutorials();
         CloseAll();
         lock (SState.Lock)
         {
@@ -34,7 +34,7 @@ public class ItemsTests : IDisposable
     /// <summary>Closes what the test opened and gives the player back the state it had (money, level, heroes, goods).</summary>
     public void Dispose()
     {
-        EndTutorials();
+        Game.EndTutorials();
         CloseAll();
         JArray saved = JArray.Parse(_saved);
         lock (SState.Lock)
@@ -47,25 +47,10 @@ public class ItemsTests : IDisposable
         Sync();
     }
 
-    static void EndTutorials()
-    {
-        while (mySingleton<MyTutorialManager>.Instance.IsTutoring())
-            mySingleton<MyTutorialManager>.Instance.FinishTutorial();
-    }
-
     /// <summary>Closes every open screen as its close button would, top first.</summary>
     static void CloseAll()
     {
-        UIControl control = mySingleton<MyUIManager>.Instance.UI_Control;
-        for (int i = 0; i < 20 && (control.CurrentLayer.NumUI > 0 || !control.IsDefaultLayer); i++)
-        {
-            UIBase top = control.CurrentLayer.GetTop();
-            if (top != null)
-                top.Close();
-            else
-                control.RemoveLayer();
-            Player.Wait(0.3f);
-        }
+        Game.CloseScreens();
         mySingleton<MyUIManager>.Instance.UI_MainMenu.Show = false;
         Player.Wait(0.3f);
     }

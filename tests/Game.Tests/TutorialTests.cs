@@ -16,8 +16,7 @@ public class TutorialTests : System.IDisposable
     /// <summary>Ends every tutorial that runs (the town starts the first one by itself), so none shows in other tests.</summary>
     public void Dispose()
     {
-        while (Tutorials.IsTutoring())
-            Tutorials.FinishTutorial();
+        Game.EndTutorials();
         Player.Wait(0.5f);
     }
 
