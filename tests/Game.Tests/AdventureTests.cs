@@ -398,20 +398,77 @@ public class AdventureTests : IDisposable
     }
 
     [Fact]
-    public void FirstBattle_RunsFromTheLoadingScreenWithTheFirstHeroes_QuitReturnsToTown()
+    public void Battle_BackRowsAttackBeforeTheyAreHit()
     {
-        Misc.Core.Tasks.TaskQueue queue = new Misc.Core.Tasks.TaskQueue();
-        queue.Add(MyBattleManager.Instance.GetFirstBattleTask());
-        (mySingleton<MyUIManager>.Instance.UI_Control.ShowUI(UIConfig.ui_Loading) as UILoading).LoadScene(GameStart.BattleScene, queue);
-        Battle();
-        Assert.Equal(BattleType.First, MyBattleManager.Instance.battleType);
-        Assert.Equal(mySingleton<MyHeroManager>.Instance.FirstMonsters.Keys.OrderBy(x => x), MyBattleManager.Instance.leftHeros.Select(h => h.id).OrderBy(x => x));
-        Assert.Equal(new[] { 101, 101, 102, 103 }, MyBattleManager.Instance.rightHeros.Select(h => h.id).OrderBy(x => x));
+        SetDungeons();
+        EnterDungeon(105, 101, 102, 103, 0, 0);
+        List<Hero> back = MyBattleManager.Instance.leftHeros.Concat(MyBattleManager.Instance.rightHeros).Where(h => h.heroFightInfo.row == 3).ToList();
+        Assert.Equal(4, back.Count);
+        HashSet<Hero> attacked = new HashSet<Hero>();
+        Assert.True(Game.Until(() =>
+        {
+            foreach (Hero h in back)
+                if (h.attackCount > 0 && h.hitCount == 0)
+                    attacked.Add(h);
+            return attacked.Count == back.Count;
+        }, 30), "游侠, 法师 and the enemy mages attack before they are hit");
+    }
 
-        Tap("BattleScene/HUD/Pause");
-        UIBattleMenu menu = Shows<UIBattleMenu>();
-        BackToTown(menu.ButtonQuit);
-        Assert.Equal(1, Time.timeScale);
+    [Fact]
+    public void FindSkillTarget_AnAreaSkillTakesOnlyTheEnemiesInItsRange()
+    {
+        MyBattleManager battle = MyBattleManager.Instance;
+        Hero knight = Unit(100, 0), near = Unit(100, 0), far = Unit(100, 0);
+        knight.group = (int)BattleGroup.Left;
+        near.group = far.group = (int)BattleGroup.Right;
+        near.buffState = new List<int>();
+        far.buffState = new List<int>();
+        knight.DefaultPosition = new Vector3(-100, 0, 0);
+        near.DefaultPosition = new Vector3(100, 0, 0);
+        far.DefaultPosition = new Vector3(590, 0, 0);
+        battle.leftHeros.Add(knight);
+        battle.rightHeros.AddRange(new[] { far, near });
+        try
+        {
+            Assert.Equal(new object[] { near }, mySingleton<MySkillManager>.Instance.FindSkillTarget(knight, 1011, (int)BattleGroup.Left).ToArray());
+            far.DefaultPosition = new Vector3(140, 0, 0);
+            Assert.Equal(new object[] { near, far }, mySingleton<MySkillManager>.Instance.FindSkillTarget(knight, 1011, (int)BattleGroup.Left).ToArray());
+        }
+        finally
+        {
+            battle.leftHeros.Clear();
+            battle.rightHeros.Clear();
+        }
+    }
+
+    [Fact]
+    public void FirstBattle_ANewPlayerGoesFromTheLoadingScreenIntoTheFirstBattle_WinsAndReachesTown()
+    {
+        Server(s => { s.player.level = 1; s.player.exp = 0; Me.SetData(s.player); s.dungeons.RemoveAll(d => d.dungeon_id == 1); });
+        int coin = St.player.coin;
+        try
+        {
+            GameStart.EnterCity();
+            Battle();
+            Assert.Equal(BattleType.First, MyBattleManager.Instance.battleType);
+            Assert.Equal(mySingleton<MyHeroManager>.Instance.FirstMonsters.Keys.OrderBy(x => x), MyBattleManager.Instance.leftHeros.Select(h => h.id).OrderBy(x => x));
+            Assert.Equal(new[] { 101, 101, 102, 103 }, MyBattleManager.Instance.rightHeros.Select(h => h.id).OrderBy(x => x));
+
+            FightToEnd();
+            UIBattleSucc succ = Shows<UIBattleSucc>();
+            Assert.Equal("Lv.1", succ.TextLevel.text);
+            Assert.Equal("+50", succ.TextExp.text);
+            Assert.Equal("300", succ.TextCoin.text);
+            BackToTown(succ.ButtonContinue);
+            Assert.Equal(50, Me.exp);
+            Assert.Equal(coin + 300, Me.coin);
+            Assert.Contains("\"" + Me.coin + "\"", Start.Show(Start.Find("City/HUD/Infos")));
+            Assert.False(GameStart.IsNewPlayer, "the next login goes to town");
+        }
+        finally
+        {
+            Server(s => { s.player.level = 10; s.player.exp = 0; Me.SetData(s.player); });
+        }
     }
 
     static Hero Unit(int atk, int def, int dodge = 0, int hit = 0)

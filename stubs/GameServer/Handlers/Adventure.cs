@@ -59,13 +59,7 @@ namespace GameServer
                 reply.result = Ok;
                 st.battle_dungeon = info.id;
                 st.battle_heroes = request.heros.FindAll(id => id > 0);
-                st.battle_drops = new List<p_dungeon_drops>();
-                foreach (int stageId in info.stages)
-                {
-                    BattleStage stage = Stage(stageId);
-                    for (int i = 0; stage != null && stage.drop_ids != null && i < stage.drop_ids.Length; i++)
-                        st.battle_drops.Add(new p_dungeon_drops { goods_tid = stage.drop_ids[i], num = stage.drop_nums[i], stage_id = stageId });
-                }
+                st.battle_drops = Drops(info);
                 reply.drops.AddRange(st.battle_drops);
                 SaveFormation(st, request.battle_type, request.heros);
                 if (state != null)
@@ -73,6 +67,18 @@ namespace GameServer
                 reply.player.Add(st.player);
             }
             s.Reply(PacketType.Dungeon_Enter, reply);
+        }
+
+        static List<p_dungeon_drops> Drops(DungeonInfo info)
+        {
+            List<p_dungeon_drops> drops = new List<p_dungeon_drops>();
+            foreach (int stageId in info.stages)
+            {
+                BattleStage stage = Stage(stageId);
+                for (int i = 0; stage != null && stage.drop_ids != null && i < stage.drop_ids.Length; i++)
+                    drops.Add(new p_dungeon_drops { goods_tid = stage.drop_ids[i], num = stage.drop_nums[i], stage_id = stageId });
+            }
+            return drops;
         }
 
         static int FirstDungeon { get { int id; int.TryParse(GameConfig("first_dungeon"), out id); return id; } }
@@ -93,6 +99,13 @@ namespace GameServer
             State st = s.State;
             DungeonInfo info = Dungeon(request.dungeon_id);
             m_dungeon_finish_toc reply = new m_dungeon_finish_toc { battle_result = request.result };
+            if (info != null && st.battle_dungeon != info.id && info.id == FirstDungeon && !Passed(st, info.id))
+            {
+                // a new player's first battle starts from the loading screen, without an entry
+                st.battle_dungeon = info.id;
+                st.battle_heroes = new List<int>();
+                st.battle_drops = Drops(info);
+            }
             if (info == null || st.battle_dungeon != request.dungeon_id)
             {
                 reply.result = Fail;

@@ -160,8 +160,9 @@ namespace GameServer
                         defender_level = target.level, attacker_win = win ? 1 : 0, time = State.Now },
                     battle = new p_battle_record { seed = st.arena_seed, attacker_id = me.id },
                 };
-                record.battle.attacker_heros.AddRange(Heroes(st, st.arena_attackers));
-                record.battle.defender_heros.AddRange(target.heroes);
+                // copies: a hero levelled after the fight keeps its old record in the replay
+                record.battle.attacker_heros.AddRange(Heroes(st, st.arena_attackers).ConvertAll(h => ProtoBuf.Serializer.DeepClone(h)));
+                record.battle.defender_heros.AddRange(target.heroes.ConvertAll(h => ProtoBuf.Serializer.DeepClone(h)));
                 st.arena_records.Insert(0, record);
                 st.arena_target = 0;
                 reply.result = 1;

@@ -39,6 +39,18 @@ public class HpUnit : MonoBehaviour
     }
 
     /// <summary>
+    /// 怒气变了就刷新怒气条
+    /// </summary>
+    void Update()
+    {
+        if (_hero != null && _hero.Mp != _mp)
+        {
+            _mp = _hero.Mp;
+            UpdateBars();
+        }
+    }
+
+    /// <summary>
     /// 隐身时不显示血条
     /// </summary>
     public void SetDisappear()
