@@ -97,7 +97,11 @@ namespace GameServer
             if (ps.Length > 1)
                 args[1] = RuntimeTypeModel.Default.Deserialize(new MemoryStream(body), null, ps[1].ParameterType);
             lock (State.Lock)
+            {
+                string[] tasks = Tasks.Snapshot(State);
                 handler.Invoke(null, args);
+                Tasks.Changed(this, tasks);
+            }
         }
 
         /// <summary>Sends one message with the game's header.</summary>

@@ -4,12 +4,13 @@ using proto;
 
 namespace GameServer
 {
-    /// <summary>What a task or a daily activity counts (the server's own rule): kind and target.</summary>
+    /// <summary>What a task or a daily activity counts (the server's own rule): kind and target (an hour goal: from num until that hour).</summary>
     public class Goal
     {
         public int id;
         public string kind;
         public int num;
+        public int until;
     }
 
     /// <summary>A mail that arrives while playing, after seconds from the server's start.</summary>

@@ -589,6 +589,19 @@ public class AdventureTests : IDisposable
     // ---- treasure chests (issue 15) ----
 
     [Fact]
+    public void Chests_ComeWithTheLoginData_TheBuildingShowsAFreeDraw()
+    {
+        Server(s => { s.chests.Clear(); s.chests.Add(new t_goods_treasurebox_info { box_id = 1 }); });
+        mySingleton<MyChestManager>.Instance.InitChestInfo(new List<t_goods_treasurebox_info>());
+        GameObject dot = Player.FindPath("City/Scene/Earth/ui_Chest/RedDot");
+        Assert.True(Game.Until(() => !dot.activeSelf));
+        Misc.Core.Tasks.TaskQueue login = new Misc.Core.Tasks.TaskQueue();
+        login.Add(new PreloadingDataTask());
+        login.Run();
+        Assert.True(Game.Until(() => login.AllFinished && dot.activeSelf), "the chest building's dot shows");
+    }
+
+    [Fact]
     public void Chest_DrawsFreeWhenItsTimeHasCome_ThenForItsPrice_TimesOneAndTen()
     {
         Server(s => { s.chests.Clear(); s.chests.Add(new t_goods_treasurebox_info { box_id = 1 }); s.chests.Add(new t_goods_treasurebox_info { box_id = 2, free_next_time = SState.Now + 3600 }); });

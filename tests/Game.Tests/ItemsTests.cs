@@ -262,11 +262,15 @@ public class ItemsTests : IDisposable
             St.Hero(101).star = 1;
         SetStones(501, 25);
         SetStones(502, 5);
+        SetStones(504, 0);
         Sync();
+        GameObject dot = Player.FindPath("City/HUD/MainMenu/ui_Heroes/RedDot");
+        Assert.True(Game.Until(() => dot.activeSelf), "the heroes dot shows a hero to star up");
         OpenDetails(1);
         Tap("Main/Btn_Evolve");
         Ok(Lang("hero_starup_tint", knight.materials[1], knight.name));
         Assert.True(Game.Until(() => Hero(1).heroData.star == 2), "the star rises");
+        Assert.True(Game.Until(() => !dot.activeSelf), "the heroes dot goes with the stones");
         Assert.Equal(25 - knight.materials[1], Goods.GetCountByTypeID(501));
         Assert.Equal(100000 - Heroes.GetUpgradeConfig(1).value, Me.coin);
 
@@ -322,6 +326,7 @@ public class ItemsTests : IDisposable
             St.goods.RemoveAll(g => g.goods_tid == 605);
         }
         SetStones(505, 12);
+        mySingleton<MyTaskManager>.Instance.GetTaskList();
         Sync();
         UIHeroes ui = Open<UIHeroes>("MainMenu/ui_Heroes");
         Assert.True(Game.Until(() => ui.Collected.Items.Count > 0));
@@ -336,8 +341,15 @@ public class ItemsTests : IDisposable
         Assert.Equal(2, Goods.GetCountByTypeID(505));
         Tap("ui_CardAcquired/Button");
         Assert.True(Game.Until(() => !Shown("ui_CardAcquired")), "the reveal closes");
+        int heroes;
         lock (SState.Lock)
+        {
             Assert.Single(St.heroes, h => h.hero_tid == 5);
+            heroes = St.heroes.Count;
+        }
+        // 兵强马壮 counts the heroes: the server pushes its progress
+        Assert.True(Game.Until(() => mySingleton<MyTaskManager>.Instance.GetTaskList().Exists(t => t != null && t.taskData.task_id == 4
+            && t.taskData.content[0].now_num == Math.Min(heroes, 4) && t.taskData.state == (heroes >= 4 ? 1 : 0))), "the task shows the new hero");
     }
 
     [Fact]

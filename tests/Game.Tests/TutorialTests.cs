@@ -79,10 +79,19 @@ public class TutorialTests : System.IDisposable
         Assert.True(Game.Until(() => Showing("ui_Hand") && Text("ui_Bubble/Content") == "召唤新英雄"), "the hand moves to the heroes button");
 
         Start.Tap("ui_Hand/Container/UIItem");
-        UIBase top = mySingleton<MyUIManager>.Instance.UI_Control.CurrentLayer.GetTop();
-        Assert.Equal(UIConfig.ui_Heroes, top.Name);
+        UIHeroes top = mySingleton<MyUIManager>.Instance.UI_Control.CurrentLayer.GetTop() as UIHeroes;
+        Assert.NotNull(top);
+        // the last step points at the hero to summon, on the heroes screen
+        Assert.True(Game.Until(() => Showing("ui_Hand") && Text("ui_Bubble/Content") == "点击召唤"), "the hand moves to the hero");
+        Transform target = ((UIHeroListItem)top.Collected.Items[0]).UIItem.transform;
+        Assert.Equal(hero.heroConfig.id, ((UIHeroListItem)top.Collected.Items[0]).HeroInfo.heroConfig.id);
+        Vector3 at = Player.FindPath("ui_Hand").GetComponent<TutorialHand>().TargetPosition;
+        Assert.Equal(new Vector2(target.position.x, target.position.y), new Vector2(at.x, at.y));
+        Start.Tap("ui_Hand/Container/UIItem");
+        Assert.True(Game.Until(() => Game.Active("StaticGameUI/MessageBox/ButtonOK")), "summoning is asked");
+        Start.Tap("StaticGameUI/MessageBox/ButtonCancel");
         Assert.False(Tutorials.IsTutoring());
-        Assert.True(Game.Until(() => Saved(MyTutorialManager.CLIENT_KEY_TUTORIALS) == "1,2" && Saved(MyTutorialManager.CLIENT_KEY_TRIGGERS) == "1,2,3"),
+        Assert.True(Game.Until(() => Saved(MyTutorialManager.CLIENT_KEY_TUTORIALS) == "1,2,3" && Saved(MyTutorialManager.CLIENT_KEY_TRIGGERS) == "1,2,3,4"),
             "the progress is saved on the server");
         top.Close();
         Player.Frames(2);

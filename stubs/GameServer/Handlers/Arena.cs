@@ -173,10 +173,7 @@ namespace GameServer
             reply.arena_state.Add(StateOf(st));
             s.Reply(PacketType.Arena_Challenge_Result, reply);
             if (reply.result == 1)
-            {
                 s.Reply(PacketType.Arena_Battle_RecordUpdate, new m_arena_battle_record_update_toc());
-                Tasks.Changed(s);
-            }
         }
 
         [Handles(PacketType.Arena_Challenge_TimeReset)]

@@ -78,7 +78,6 @@ namespace GameServer
             int state = gift == null ? 0 : StateOf(s.State).vip_gift;
             Award(s, PacketType.PlayerGetVipGift, 0, state, gift != null ? gift.goods_id : null, gift != null ? gift.goods_num : null,
                 () => { s.State.vip_gift_day = GameServer.State.Today; s.State.Count("vipgift"); });
-            Tasks.Changed(s);
         }
 
         [Handles(PacketType.ChargeFirstState)]

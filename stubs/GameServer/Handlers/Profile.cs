@@ -47,8 +47,6 @@ namespace GameServer
                 reply.player.Add(st.player);
             }
             s.Reply(PacketType.MidasClick, reply);
-            if (reply.result == 1)
-                Tasks.Changed(s);
         }
 
         [Handles(PacketType.PlayerEnergyBuy)]
@@ -76,8 +74,6 @@ namespace GameServer
             reply.buy_times = st.energy_buy_times;
             reply.last_refresh_time = st.energy_time;
             s.Reply(PacketType.PlayerEnergyBuy, reply);
-            if (reply.result == 1)
-                Tasks.Changed(s);
         }
 
         [Handles(PacketType.PlayerChangeName)]
@@ -179,8 +175,6 @@ namespace GameServer
             if (reply.result == 1)
                 reply.player.Add(st.player);
             s.Reply(PacketType.PlayerSignClick, reply);
-            if (reply.result == 1)
-                Tasks.Changed(s);
         }
     }
 }

@@ -91,8 +91,6 @@ namespace GameServer
             if (shop != null)
                 reply.shop_info.Add(shop);
             s.Reply(PacketType.Goods_ShopBuy, reply);
-            if (reply.result == 1)
-                Tasks.Changed(s);
         }
 
         [Handles(PacketType.Goods_ShopRefresh)]

@@ -6,8 +6,8 @@ using proto;
 namespace GameServer
 {
     /// <summary>Tasks and daily activities. What each one counts is the server's rule (State.task_goals / todo_goals):
-    /// heroes owned, dungeons passed, player level, or a daily count (midas, arena, energy, shop, sign), an hour of the day
-    /// from which it can be claimed, or an active month card.</summary>
+    /// heroes owned, dungeons passed, player level, or a daily count (midas, arena, energy, shop, sign), the hours of the day
+    /// in which it can be claimed (from num to until), or an active month card.</summary>
     public static class Tasks
     {
         static TaskConfigCollection Configs { get { return GameServer.Configs.Get<TaskConfigCollection>("tasks"); } }
@@ -19,7 +19,7 @@ namespace GameServer
                 case "heroes": return st.heroes.Count;
                 case "dungeons": return st.dungeons.FindAll(d => d.star > 0).Count;
                 case "level": return st.player.level;
-                case "hour": return GameUtility.GetDateTime(State.Now).Hour >= goal.num ? goal.num : 0;
+                case "hour": int hour = GameUtility.GetDateTime(State.Now).Hour; return hour >= goal.num && hour < goal.until ? goal.num : 0;
                 case "monthcard": return st.player.month_card_end_time > State.Now ? goal.num : 0;
                 default: return st.Daily(goal.kind);
             }
@@ -67,9 +67,6 @@ namespace GameServer
             reply.result = 1;
             reply.player.Add(s.State.Grant(config.coin, config.gold, config.exp, config.power, config.goods_tid, config.goods_num));
             s.Reply(PacketType.Task_Finish, reply);
-            m_task_list_toc update = new m_task_list_toc();
-            update.task_list.AddRange(List(s.State));
-            s.Reply(PacketType.Task_Update, update);
             if (config.type == TaskType.MainLine)
                 Notices.System(s.Host, 1, s.State.player.name, config.name);
         }
@@ -120,15 +117,31 @@ namespace GameServer
             reply.result = 1;
             reply.player.Add(s.State.Grant(config.coin, config.gold, config.exp, config.power, config.goods_tid, config.goods_num));
             s.Reply(PacketType.Todolist_Finish, reply);
-            Changed(s);
         }
 
-        /// <summary>Pushes the daily activities (18003) after something they count has changed.</summary>
-        public static void Changed(Session s)
+        /// <summary>What the tasks and the daily activities show, to tell whether a request has changed them.</summary>
+        public static string[] Snapshot(State st)
         {
-            m_daily_activity_list_toc update = new m_daily_activity_list_toc();
-            update.activity_list.AddRange(Todolist(s.State));
-            s.Reply(PacketType.Todolist_Update, update);
+            return new[] { string.Join(",", List(st).ConvertAll(t => t.task_id + ":" + t.state + ":" + t.content[0].now_num)),
+                string.Join(",", Todolist(st).ConvertAll(a => a.activity_id + ":" + a.state + ":" + a.num)) };
+        }
+
+        /// <summary>Pushes the tasks (15003) and the daily activities (18003) that a request has changed.</summary>
+        public static void Changed(Session s, string[] before)
+        {
+            string[] now = Snapshot(s.State);
+            if (now[0] != before[0])
+            {
+                m_task_list_toc update = new m_task_list_toc();
+                update.task_list.AddRange(List(s.State));
+                s.Reply(PacketType.Task_Update, update);
+            }
+            if (now[1] != before[1])
+            {
+                m_daily_activity_list_toc update = new m_daily_activity_list_toc();
+                update.activity_list.AddRange(Todolist(s.State));
+                s.Reply(PacketType.Todolist_Update, update);
+            }
         }
     }
 }

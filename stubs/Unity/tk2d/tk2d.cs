@@ -79,6 +79,13 @@ public class tk2dUIItem : MonoBehaviour
 
     public tk2dUITouch Touch { get; private set; }
 
+    /// <summary>A touch finds an item by its collider, so every item has one, as a button made in the editor does.</summary>
+    internal override void OnAttached()
+    {
+        if (GetComponent<Collider>() == null)
+            gameObject.AddComponent(typeof(BoxCollider));
+    }
+
     /// <summary>A touch on this item: down, up, click, release, as a finger would raise them.</summary>
     public void SimulateClick()
     {

@@ -399,6 +399,11 @@ public class MyGoodsManager : mySingleton<MyGoodsManager>
 		{
 			LinkedListNode<GoodsNode> node = GetNode(id);
 			node.Value.Number = number;
+			if(node.Value.Config.type == GoodsType.SoulStones)
+			{
+				// 灵魂石变了：英雄的红点重新检测
+				mySingleton<MyTrackPointManager>.Instance.EnqueueType(TrackPointType.Heroes);
+			}
 			if(number == 0)
 			{
 				Remove(node);

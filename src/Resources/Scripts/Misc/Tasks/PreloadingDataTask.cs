@@ -1,7 +1,7 @@
 using Misc.Core.Tasks;
 
 /// <summary>
-/// 配置读完后：初始化各管理器，取玩家的英雄、阵容、物品、关卡、宝箱、邮件、体力、签到、任务和每日活动，收到回复后完成
+/// 配置读完后：初始化各管理器，取玩家的英雄、阵容、物品、关卡、关卡宝箱、抽奖宝箱、邮件、体力、签到、任务和每日活动，收到回复后完成
 /// </summary>
 public class PreloadingDataTask : TaskBase
 {
@@ -21,6 +21,7 @@ public class PreloadingDataTask : TaskBase
         net.goodsController.GetGoodsList(GoodsLocation.Backpack);
         net.dungeonController.GetDungeonState();
         net.dungeonController.GetChestState();
+        net.goodsController.GetChestInfo();
         net.mailController.GetMailList();
         net.playerController.GetEnergyInfo();
         net.playerController.GetSignInfo();
