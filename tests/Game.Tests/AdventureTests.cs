@@ -226,6 +226,8 @@ public class AdventureTests : IDisposable
     {
         SetDungeons();
         Server(s => s.chests_got.Remove(1));
+        mySingleton<MyNetManager>.Instance.dungeonController.GetChestState();
+        Assert.True(Game.Until(() => MyNetManager.Instance.BufferIsEmpty));
         UIDungeons ui = OpenDungeons();
         Tap(ui.LeftButton);
         Assert.True(Game.Until(() => Map(ui).transform.parent.name == "chapter_1_1"));
@@ -235,8 +237,6 @@ public class AdventureTests : IDisposable
         Assert.Contains(tips.GetComponentsInChildren<UIAwardItems>(), a => a.type == AwardItemType.awardsmall_gold && a.Count.text == "x50");
 
         UIDungeonChapterChest chest = Map(ui).Chests.Single(c => c.ID == 1);
-        if (Dungeons.IsChestGetted(1))
-            return;
         Assert.Equal(UIDungeonChapterNodeState.Current, chest.State);
         int coin = St.player.coin, equips = Bag(101);
         Tap(chest.GetComponent<tk2dUIItem>());

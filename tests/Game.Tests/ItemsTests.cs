@@ -669,6 +669,7 @@ public class ItemsTests : IDisposable
         p_goods_goods_info armor = FreshArmor(), helmet = Free(103);
         SetPlayer(10, 0, 10000);
         SetStones(303, 3);
+        SetStones(201, 1);
         Sync();
         UIEquipUpgrade up = (UIEquipUpgrade)OpenBlacksmith(1, armor.goods_id).SubPanels[1];
         Func<int, UIBlacksmithUpgradeItem> stone = tid => Items<UIBlacksmithUpgradeItem>(up.Materials).First(i => i.GoodsData.Goods.TypeId == tid);
@@ -678,9 +679,12 @@ public class ItemsTests : IDisposable
         Tap(stone(303).ButtonUIItem);
         Assert.Equal("2/3", stone(303).Count.text);
         Tap(Items<UIBlacksmithUpgradeItem>(up.Materials).First(i => i.GoodsData.Goods.Id == helmet.goods_id).UIItem);
+        string progress = up.ProgressText.text;
+        Tap(stone(201).UIItem);
+        Assert.NotEqual(progress, up.ProgressText.text);
 
         MyAttributesManager attrs = mySingleton<MyAttributesManager>.Instance;
-        int exp = 2 * Goods.GetGoodsConfig(303).exp + attrs.GetGoodsUpgradeConfig(GoodsColor.Green, 1).num;
+        int exp = 2 * Goods.GetGoodsConfig(303).exp + Goods.GetGoodsConfig(201).exp + attrs.GetGoodsUpgradeConfig(GoodsColor.Green, 1).num;
         GoodsUpgradeConfig two = attrs.GetGoodsUpgradeConfig(GoodsColor.Green, 2), three = attrs.GetGoodsUpgradeConfig(GoodsColor.Green, 3);
         Assert.True(exp >= two.num && exp - two.num < three.num);
         Assert.Equal(two.consume_value.ToString(), up.CostText.text);
@@ -691,6 +695,7 @@ public class ItemsTests : IDisposable
         Assert.Equal(exp - two.num, Goods.Get(armor.goods_id).Exp);
         Assert.Null(Goods.Get(helmet.goods_id));
         Assert.Equal(1, Goods.GetCountByTypeID(303));
+        Assert.Equal(0, Goods.GetCountByTypeID(201));
         Assert.Equal(10000 - two.consume_value, Me.coin);
     }
 

@@ -727,6 +727,7 @@ public class MiscTests : IDisposable
         Assert.True(Game.Until(() => Application.loadedLevel == GameStart.BattleScene && MyBattleManager.Instance.battleType == BattleType.ArenaRecord, 30), "the replay starts");
         Assert.Equal(7, MyBattleManager.Instance.RandomSeed);
         Assert.True(Game.Until(() => Application.loadedLevel == GameStart.CityScene && ui.gameObject.activeInHierarchy, 120), "the replay ends back at the record list");
+        Assert.True(Game.Until(() => Game.Active("City/HUD/Infos")), "the town's HUD shows under the list");
     }
 
     // ---- player panel, name, avatar, level-up, awards, notices (issue 18) ----

@@ -70,7 +70,7 @@ public class TutorialTests : System.IDisposable
         Assert.Equal(mySingleton<MyHeroManager>.Instance.GetHeroConfig(1).name, Text("ui_Story/HeroName"));
         Start.Tap("ui_Story/Background");
         Start.Tap("ui_Story/Background");
-        Assert.True(Tutorials.IsFinishedTutorial(1));
+        Assert.True(Game.Until(() => Saved(MyTutorialManager.CLIENT_KEY_TUTORIALS) == "1"), "the story's tutorial is done");
         Assert.True(Game.Until(() => !Showing("ui_Story") && Showing("ui_Hand")), "the hand replaces the story");
 
         Assert.Equal("点这里打开菜单", Text("ui_Bubble/Content"));
@@ -114,7 +114,7 @@ public class TutorialTests : System.IDisposable
         Assert.True(Tutorials.IsTutoring());
         Assert.True(Game.Until(() => Showing("ui_Hand")), "the menu step shows");
         Assert.False(Showing("ui_Story"));
-        Assert.True(Tutorials.IsFinishedTutorial(1));
+        Assert.True(Game.Until(() => Saved(MyTutorialManager.CLIENT_KEY_TUTORIALS) == "1"), "the story's tutorial is done");
 
         // the menu goes away with its step; back again, the step is made anew
         IUIMain main = mySingleton<MyUIManager>.Instance.UI_Main;

@@ -140,11 +140,6 @@ public class MySoundManager : mySingleton<MySoundManager>
         Muted = mute;
     }
 
-    public bool IsMusicPlaying
-    {
-        get { return CurrentMusic != null && !Muted; }
-    }
-
     /// <summary>
     /// 释放缓存的声音（正在播放的背景音乐除外）
     /// </summary>

@@ -9,7 +9,6 @@ public class DungeonConfigCollection
     public List<DungeonInfo> DungeonInfoList;
     public List<BattleStage> BattleStageList;
     public List<DungeonChestConfig> DungeonChestConfigList;
-    public List<DropConfig> DropConfigList;
     public List<BattleFirstCoord> BattleFirstCoordList;
 }
 
@@ -327,11 +326,6 @@ public class MyDungeonManager : mySingleton<MyDungeonManager>
             }
         }
         RefreshChests();
-    }
-
-    public bool IsChestGetted(int id)
-    {
-        return _chestsGot.Contains(id);
     }
 
     /// <summary>

@@ -2,7 +2,7 @@ using Holoville.HOTween;
 using UnityEngine;
 
 /// <summary>
-/// 主城镜头：拖动旋转地球（Earth），教程时可锁定；拖动过后点击建筑不打开界面
+/// 主城镜头：把地球（Earth）转到指定角度；记着本次触摸是否拖动过（拖动过点击建筑不打开界面）和是否锁定（教程用）
 /// </summary>
 public class MainCameraControl : MonoBehaviour
 {

@@ -688,7 +688,7 @@ public class BattleSceneObject : MonoBehaviour
         if (MyBattleManager.Instance.battleType == BattleType.Tower || MyBattleManager.Instance.battleType == BattleType.ArenaChallenge || MyBattleManager.Instance.battleType == BattleType.ArenaRecord)
             StartCoroutine(WaitAndFinish(0f));
         else
-        MyNetManager.Instance.dungeonController.FinishDungeon((int)BattleResult.Fail, 0);
+            MyNetManager.Instance.dungeonController.FinishDungeon((int)BattleResult.Fail, 0);
     }
 
     //战斗结束

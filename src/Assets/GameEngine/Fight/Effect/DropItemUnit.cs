@@ -10,17 +10,10 @@ public class DropItemUnit : MonoBehaviour
     public float CollectDelay = 1.5f;
 
     private BattleSceneObject _root;
-    private proto.p_dungeon_drops _drop;
-
-    public proto.p_dungeon_drops Drop
-    {
-        get { return _drop; }
-    }
 
     public void ShowDropItem(Hero hero, int index, proto.p_dungeon_drops drop)
     {
         _root = hero.unitRoot;
-        _drop = drop;
         if (_root != null)
         {
             transform.parent = _root.transform;

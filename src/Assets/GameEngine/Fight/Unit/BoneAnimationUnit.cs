@@ -108,11 +108,6 @@ public class BoneAnimationUnit : MonoBehaviour
         }
     }
 
-    public void DetachReceiver(IAnimationReceiver receiver)
-    {
-        _receivers.Remove(receiver);
-    }
-
     #region 播放
     /// <summary>
     /// 播放片段；null为待机

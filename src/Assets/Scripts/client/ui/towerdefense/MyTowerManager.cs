@@ -38,11 +38,6 @@ public class MyTowerManager : mySingleton<MyTowerManager>
         mySingleton<MyHeroManager>.Instance.RegMonsterAttrDelegate(BattleType.Tower, GetEnemyAttr);
     }
 
-    public int StageCount
-    {
-        get { return mySingleton<MyDungeonManager>.Instance.GetDungeons(DungeonType.Tower).Count; }
-    }
-
     public p_hero_attr GetHeroAttr(int heroId)
     {
         p_hero_attr attr;

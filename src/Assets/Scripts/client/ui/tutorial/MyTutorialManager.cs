@@ -197,14 +197,6 @@ public class MyTutorialManager : mySingleton<MyTutorialManager>
 	#endregion
 
 	#region configs
-	public TutorialConfig GetTutorialConfig(int id)
-	{
-		LoadConfigs();
-		TutorialConfig config;
-		_tutorials.TryGetValue(id, out config);
-		return config;
-	}
-
 	public TutorialTriggerConfig GetTutorialTriggerConfig(int id)
 	{
 		LoadConfigs();
@@ -232,11 +224,6 @@ public class MyTutorialManager : mySingleton<MyTutorialManager>
 	public bool IsFinishedTrigger(int id)
 	{
 		return _finishedTriggers.Contains(id);
-	}
-
-	public bool IsFinishedTutorial(int id)
-	{
-		return _finishedTutorials.Contains(id);
 	}
 
 	/// <summary>

@@ -32,7 +32,7 @@ namespace model {
 					mySingleton<MyNetManager>.Instance.playerController.GetPlayerInfo();
 					DCAccount.login(message.role_id.ToString());
 					DCAccount.setAccountType(DCAccountType.Registered);
-					DCAccount.setGameServer("UserInfo.Instance.server_id服");
+					DCAccount.setGameServer(mySingleton<UserInfo>.Instance.server_id + "服");
 				}
 			}
 		}
