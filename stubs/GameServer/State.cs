@@ -12,6 +12,8 @@ namespace GameServer
         /// <summary>Held while a request is answered; a timer that changes the state takes it too.</summary>
         public static readonly object Lock = new object();
 
+        /// <summary>The account that logged in last.</summary>
+        public string account;
         public p_player player = new p_player();
         public List<p_hero> heroes = new List<p_hero>();
         public List<p_hero_formation> formation = new List<p_hero_formation>();

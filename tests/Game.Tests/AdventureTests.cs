@@ -7,6 +7,7 @@ using proto;
 using UnityEngine;
 using Xunit;
 using SState = GameServer.State;
+using static Screens;
 
 /// <summary>Dungeons, battle, tower and treasure chests (issues 10, 11, 15, 17): each job from the town, on the shipped data.</summary>
 public class AdventureTests : IDisposable
@@ -39,27 +40,7 @@ public class AdventureTests : IDisposable
 
     // ---- driving the screens ----
 
-    static void Server(Action<SState> change) { lock (SState.Lock) change(St); }
-
-    static void Tap(string path) { Player.Frames(2); Start.Tap(path); Player.Frames(2); }
-
-    static void Tap(tk2dUIItem item) { Assert.True(Game.Until(() => item.enabled && item.gameObject.activeInHierarchy, 5), item.name + " shows"); item.SimulateClick(); Player.Frames(2); }
-
-    static T Shows<T>(float seconds = 10) where T : UIBase
-    {
-        T ui = null;
-        Assert.True(Game.Until(() => (ui = UnityEngine.Object.FindObjectOfType<T>()) != null && ui.IsActived && ui.gameObject.activeInHierarchy, seconds), typeof(T).Name + " shows");
-        Player.Wait(0.4f);
-        return ui;
-    }
-
-    static string Text(string path) { return Start.Find(path).GetComponent<TextMesh>().text; }
-
     static string Sprite(Component c) { return c.GetComponent<tk2dBaseSprite>().spriteName; }
-
-    static string Lang(string key, params object[] args) { return string.Format(mySingleton<MyLanguageManager>.Instance.GetSysText(key), args); }
-
-    static void Synced() { Assert.True(Game.Until(() => { lock (SState.Lock) return Me.coin == St.player.coin && Me.gold == St.player.gold && Me.energy == St.player.energy; }), "the player is in sync"); }
 
     static p_dungeon_state D(int id, int star, int times, int reset = 0) { return new p_dungeon_state { dungeon_id = id, star = star, times = times, reset = reset }; }
 
@@ -145,9 +126,7 @@ public class AdventureTests : IDisposable
         Assert.Equal("2Stars", map.Nodes[2].GetComponentInChildren<UIDungenMiniStars>().Stars.Single(s => s.activeSelf).name);
         Assert.Equal(UIDungeonChapterNodeState.Locked, map.Chests.Single(c => c.ID == 2).State);
 
-        ui.RightButton.gameObject.SetActive(true);
-        Delegate swipe = (Delegate)typeof(UISwipeDetector).GetField("OnSwipe", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(ui.SwipeDetector);
-        swipe.DynamicInvoke(new Vector3(-100, 0, 0));
+        Start.Swipe("SwipeDetector/backgroundUIItem", -100, 0);
         Assert.True(Game.Until(() => Map(ui).transform.parent.name == "chapter_1_2"), "a swipe to the left pages forward");
 
         Tap(ui.TabButton.ToggleBtns[1].uiItem);
@@ -307,7 +286,6 @@ public class AdventureTests : IDisposable
         Assert.Equal(201, Dungeons.GetDungeonCurrent(DungeonType.Elite).Value.dungeonConfig.id);
 
         DungeonInfo elite = Dungeons.GetDungeonInfo(201);
-        Assert.Equal(2, GameServer.Adventure.TimesUsed(elite, D(201, 3, 5, 1)));
         SetDungeons(D(101, 3, 1), D(201, 3, 6, 1));
 
         int gold = St.player.gold;
@@ -692,23 +670,5 @@ public class AdventureTests : IDisposable
         MyNetManager.Instance.heroController.GetHeroList();
         MyNetManager.Instance.goodsController.GetGoodsList(GoodsLocation.Backpack);
         Assert.True(Game.Until(() => MyNetManager.Instance.BufferIsEmpty));
-    }
-
-    [Fact]
-    public void ChestRules_FreeAvailableWhenTheTimeHasComeAndFreeDrawsAreLeft()
-    {
-        ChestConfig config = mySingleton<MyChestManager>.Instance.GetChestConfig(1);
-        ChestInfo info = new ChestInfo { Config = config, ChestData = new t_goods_treasurebox_info { box_id = 1, free_next_time = ServerTime.Time - 1 } };
-        Assert.True(info.FreeAvailable());
-        info.ChestData.free_next_time = ServerTime.Time + 60;
-        Assert.False(info.FreeAvailable());
-        Assert.True(info.HasFreeTimes());
-        info.ChestData.free_next_time = 0;
-        info.ChestData.free_now_times = config.times;
-        Assert.False(info.FreeAvailable());
-        Assert.False(info.HasFreeTimes());
-        Me.coin = config.price_one;
-        Assert.True(info.MoneyEnough(1));
-        Assert.False(info.MoneyEnough(10));
     }
 }

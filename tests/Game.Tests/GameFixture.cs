@@ -2,6 +2,7 @@
 // process on free ports, on temp folders.
 using System;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using GameServer;
 using UnityEngine;
@@ -125,5 +126,61 @@ public static class Game
             Directory.CreateDirectory(Path.GetDirectoryName(target));
             File.Copy(file, target, true);
         }
+    }
+}
+
+/// <summary>Driving the screens as a finger would, and changing the server stand-in's state, for the tests of each area.</summary>
+public static class Screens
+{
+    public static void Server(Action<GameServer.State> change) { lock (GameServer.State.Lock) change(Game.Server.State); }
+
+    public static bool Shown(string path)
+    {
+        try { return Start.Find(path).activeInHierarchy; }
+        catch (ArgumentException) { return false; }
+    }
+
+    public static string Text(string path) { return Start.Find(path).GetComponent<TextMesh>().text; }
+
+    public static string Lang(string key, params object[] args) { return string.Format(mySingleton<MyLanguageManager>.Instance.GetSysText(key), args); }
+
+    public static void Tap(string path) { Player.Frames(2); Start.Tap(path); Player.Frames(2); }
+
+    /// <summary>Taps the item of a button once it shows.</summary>
+    public static void Tap(Component button)
+    {
+        tk2dUIItem item = button as tk2dUIItem ?? button.GetComponent<tk2dUIItem>();
+        Assert.True(Game.Until(() => item.enabled && item.gameObject.activeInHierarchy, 5), item.name + " shows");
+        item.SimulateClick();
+        Player.Frames(2);
+    }
+
+    /// <summary>Taps a button of the town (opening the main menu first for its buttons) and waits for the screen.</summary>
+    public static T Open<T>(string button) where T : UIBase
+    {
+        for (int i = 0; i < 3 && button.Contains("MainMenu/") && !Shown(button); i++)
+        {
+            Tap("HUD/MainMenu/Button0");
+            Game.Until(() => Shown(button), 1f);
+        }
+        Tap(button);
+        return Shows<T>();
+    }
+
+    public static T Shows<T>(float seconds = 10) where T : UIBase
+    {
+        T ui = null;
+        Assert.True(Game.Until(() => (ui = mySingleton<MyUIManager>.Instance.UI_Control.CurrentLayer.GetUIList().OfType<T>().FirstOrDefault()) != null
+            && ui.IsActived && ui.gameObject.activeInHierarchy, seconds), typeof(T).Name + " shows");
+        Player.Wait(0.4f);
+        return ui;
+    }
+
+    /// <summary>Until the client's player has what the server's has (after a reply carrying the player).</summary>
+    public static void Synced()
+    {
+        PlayerInfo me = mySingleton<PlayerInfo>.Instance;
+        Assert.True(Game.Until(() => { lock (GameServer.State.Lock) { proto.p_player p = Game.Server.State.player; return me.coin == p.coin && me.gold == p.gold && me.energy == p.energy; } }),
+            "the player is in sync");
     }
 }

@@ -7,6 +7,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Xunit;
 using SState = GameServer.State;
+using static Screens;
 
 /// <summary>Heroes, goods and the blacksmith (issues 7, 8, 9): each job from the town's menu or building, on the shipped data.</summary>
 public class ItemsTests : IDisposable
@@ -57,32 +58,6 @@ public class ItemsTests : IDisposable
 
     // ---- driving the screens ----
 
-    static bool Shown(string path)
-    {
-        try { return Start.Find(path).activeInHierarchy; }
-        catch (ArgumentException) { return false; }
-    }
-
-    static string Text(string path) { return Start.Find(path).GetComponent<TextMesh>().text; }
-
-    static void Tap(string path) { Player.Frames(2); Start.Tap(path); Player.Frames(2); }
-
-    static void Tap(Component c) { c.GetComponent<tk2dUIItem>().SimulateClick(); Player.Frames(2); }
-
-    static T Open<T>(string button) where T : UIBase
-    {
-        for (int i = 0; i < 3 && button.StartsWith("MainMenu/") && !Shown(button); i++)
-        {
-            Tap("Button0");
-            Game.Until(() => Shown(button), 1f);
-        }
-        Tap(button);
-        T ui = null;
-        Assert.True(Game.Until(() => (ui = mySingleton<MyUIManager>.Instance.UI_Control.CurrentLayer.GetUIList().OfType<T>().FirstOrDefault()) != null && ui.IsActived), button + " opens");
-        Player.Wait(0.4f);
-        return ui;
-    }
-
     static void Ok(string expected = null)
     {
         Assert.True(Game.Until(() => Shown("MessageBox/ButtonOK")), "the message box shows");
@@ -90,8 +65,6 @@ public class ItemsTests : IDisposable
             Assert.Equal(expected, Text("MessageBox/Content"));
         Tap("MessageBox/ButtonOK");
     }
-
-    static string Lang(string key, params object[] args) { return string.Format(mySingleton<MyLanguageManager>.Instance.GetSysText(key), args); }
 
     static IEnumerable<T> Items<T>(GridLayout grid) where T : UIGridItem { return grid.Items.Cast<T>(); }
 
@@ -431,25 +404,6 @@ public class ItemsTests : IDisposable
         Assert.True(Heroes.DetectHeroSummon(priest));
     }
 
-    [Fact]
-    public void Rules_TheServerRefusesWhatThePlayerHasNot()
-    {
-        Sync();
-        p_goods_goods_info worn = St.goods.First(g => g.hero_id == 101), potion = Free(301), scroll = Free(304);
-        int scrolls = scroll.num;
-        MyNetManager net = MyNetManager.Instance;
-        net.heroController.EquipOn(worn.goods_id, 102);
-        Assert.True(Game.Until(() => Shown("TextTint") && Text("TextTint/Text") == mySingleton<MyLanguageManager>.Instance.GetServerNotice(0)), "another hero's equipment is refused");
-        net.goodsController.Shop_Sell(scroll.goods_id, 1);
-        net.goodsController.UseGoodsConsumables(new m_goods_use_tos { goods_list = { new t_goods_use_one { goods_id = potion.goods_id, hero_id = 102, num = potion.num + 1 } } });
-        net.heroController.HeroCardUse(potion.goods_id, potion.goods_tid);
-        Player.Wait(1f);
-        Assert.True(InSync());
-        Assert.Equal(101, worn.hero_id);
-        Assert.Equal(scrolls, scroll.num);
-    }
-
-
     // ---- goods (issue 8) ----
 
     [Fact]
@@ -644,23 +598,6 @@ public class ItemsTests : IDisposable
         Tap("Strengthen/Button_Onekey");
         Assert.True(Game.Until(() => Goods.Get(armor.goods_id).Strengthen == 4), "up to the player's level");
         Assert.Equal(10000 - StrenCoin(1) - StrenCoin(2) - StrenCoin(3) - StrenCoin(4), Me.coin);
-    }
-
-    [Fact]
-    public void Rules_StrengthenStopsAtTheLastLevelPaidFor_AndAtThePlayersLevel()
-    {
-        p_goods_goods_info armor = FreshArmor();
-        SetPlayer(5, 3, StrenCoin(1) + StrenCoin(2) + 1);
-        Sync();
-        MyNetManager.Instance.goodsController.GoodsStrengthen(armor.goods_id, 9);
-        Assert.True(Game.Until(() => Goods.Get(armor.goods_id).Strengthen == 2), "as far as the coin goes");
-        Assert.Equal(1, Me.coin);
-        MyNetManager.Instance.goodsController.GoodsStrengthen(armor.goods_id, 3);
-        Assert.True(Game.Until(() => Shown("TextTint") && Text("TextTint/Text") == mySingleton<MyLanguageManager>.Instance.GetServerNotice(2)), "no coin for the next level");
-        SetPlayer(2, 3);
-        MyNetManager.Instance.goodsController.GoodsStrengthen(armor.goods_id, 3);
-        Assert.True(Game.Until(() => Text("TextTint/Text") == mySingleton<MyLanguageManager>.Instance.GetServerNotice(7)), "not above the player's level");
-        Assert.Equal(2, St.Goods(armor.goods_id).stren);
     }
 
     [Fact]

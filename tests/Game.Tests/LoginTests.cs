@@ -21,7 +21,7 @@ public class LoginTests
     public void Login_TheAccountAndTheChosenServerTakeThePlayerToTown()
     {
         Game.EnterTown();
-        Assert.Equal("tester", UserInfo.Instance.accid);
+        Assert.Equal("tester", Game.Server.State.account);
         Assert.Equal(UIGateway.SERVER_ID, UserInfo.Instance.server_id);
         Assert.Equal("127.0.0.1", MyNetManager.Instance.ip);
         Assert.Equal(Game.Server.TcpPort, MyNetManager.Instance.port);
@@ -30,6 +30,7 @@ public class LoginTests
     [Fact]
     public void Gateway_AnEmptyAccountDoesNothing_TheListIsGroupedByType()
     {
+        int kept = PlayerPrefs.GetInt("player_server_id", 0);
         GameObject scene = LoginScene();
         Assert.True(Game.Until(() => Game.Active("LoginTest/UILogin")));
         Start.Tap("LoginTest/UILogin/Login");
@@ -52,7 +53,10 @@ public class LoginTests
         Assert.Equal(new[] { "远征" }, System.Array.ConvertAll(servers, s => s.ServerName.text));
         Start.Tap("LoginTest/Gateway/List/Servers/Server(Clone)");
         Assert.Equal(3, UIGateway.SERVER_ID);
+        Assert.Equal(3, PlayerPrefs.GetInt("player_server_id"));
         Assert.True(Game.Active("LoginTest/Gateway/Selected"));
+        Assert.Equal("远征", Player.FindPath("LoginTest/Gateway/Selected/Server").GetComponent<UIGatewayItem>().ServerName.text);
+        PlayerPrefs.SetInt("player_server_id", kept);
         Object.Destroy(scene);
         Player.Frames(1);
     }

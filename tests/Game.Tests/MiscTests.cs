@@ -5,6 +5,7 @@ using proto;
 using UnityEngine;
 using Xunit;
 using SState = GameServer.State;
+using static Screens;
 
 /// <summary>Mail, tasks, to-do list, sign-in, shop, Midas, energy, charge, arena, player panel and notices
 /// (issues 12-16, 18): each job from the town's HUD, menu or building, on the shipped data.</summary>
@@ -35,42 +36,22 @@ public class MiscTests : IDisposable
 
     // ---- driving the screens ----
 
-    static bool Shown(string path)
-    {
-        try { return Start.Find(path).activeInHierarchy; }
-        catch (ArgumentException) { return false; }
-    }
-
-    static void Tap(string path) { Player.Frames(2); Start.Tap(path); Player.Frames(2); }
-
-    static void Tap(tk2dUIItem item) { Assert.True(item.gameObject.activeInHierarchy, item.name + " shows"); item.SimulateClick(); Player.Frames(2); }
-
-    static T Open<T>(string button) where T : UIBase
-    {
-        if (button.StartsWith("HUD/MainMenu/") && !Shown(button))
-            Tap("HUD/MainMenu/Button0");
-        Tap(button);
-        T ui = null;
-        Assert.True(Game.Until(() => (ui = UnityEngine.Object.FindObjectOfType<T>()) != null && ui.IsActived), button + " opens");
-        Player.Wait(0.4f);
-        return ui;
-    }
-
     static T Items<T>(GridLayout grid, int i) where T : UIGridItem { return (T)grid.Items[i]; }
-
-    static string Lang(string key, params object[] args) { return string.Format(mySingleton<MyLanguageManager>.Instance.GetSysText(key), args); }
 
     static bool MessageBox(string text)
     {
         return Game.Until(() => Shown("StaticGameUI/MessageBox") && Start.Find("MessageBox/Content").GetComponent<TextMesh>().text == text, 3);
     }
 
-    static void Server(Action<SState> change) { lock (SState.Lock) change(St); }
-
-    /// <summary>Until the client's player has what the server's has (after a reply carrying the player).</summary>
-    static void Synced() { Assert.True(Game.Until(() => { lock (SState.Lock) return Me.coin == St.player.coin && Me.gold == St.player.gold; }), "the player is in sync"); }
-
     static int Bag(int tid) { lock (SState.Lock) return St.CountGoods(tid); }
+
+    /// <summary>The features open at the player's level, as the login makes them (a level-up only adds).</summary>
+    static void Features()
+    {
+        ((HashSet<FeatureConfig>)typeof(MyFeatureManager).GetField("_availables", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+            .GetValue(mySingleton<MyFeatureManager>.Instance)).Clear();
+        mySingleton<MyFeatureManager>.Instance.InitFeatures();
+    }
 
     // ---- mail (issue 13) ----
 
@@ -242,20 +223,23 @@ public class MiscTests : IDisposable
             ServerTime.SetServerTime((int)new DateTimeOffset(day.AddHours(hour)).ToUnixTimeSeconds());
             return todo.GetListHolders(list).Select(t => ((TodolistItem)t).data.activity_id).ToArray();
         };
-        bool tower = mySingleton<MyFeatureManager>.Instance.CheckFeatureEnabled(UIConfig.ui_Shop_Tower, 0);
         try
         {
             todo.InitTodolist(new[] { 1, 2, 5, 7, 8, 9 }.Select(id => new t_daily_activity { activity_id = id, state = id == 1 ? 2 : id == 9 ? 1 : 0 }).ToList());
             Me.level = 2;
-            Assert.Equal(tower ? new[] { 9, 2, 7, 8, 1 } : new[] { 9, 2, 8, 1 }, at(13));
+            Features();
+            Assert.Equal(new[] { 9, 2, 8, 1 }, at(13));
             Me.level = 3;
-            Assert.Equal(tower ? new[] { 9, 2, 5, 7, 1 } : new[] { 9, 2, 5, 1 }, at(15));
-            Assert.Equal(tower ? new[] { 2, 5, 7, 1 } : new[] { 2, 5, 1 }, at(21));
-            Assert.NotNull(mySingleton<MyFeatureManager>.Instance.GetFeatureConfig(UIConfig.ui_Shop_Tower, 0));
+            Assert.Equal(new[] { 9, 2, 5, 1 }, at(15));
+            Assert.Equal(new[] { 2, 5, 1 }, at(21));
+            Me.level = 11;
+            Features();
+            Assert.Equal(new[] { 2, 5, 7, 1 }, at(21));
         }
         finally
         {
             Me.level = level;
+            Features();
             ServerTime.SetServerTime(now);
             todo.SetDirty();
         }
@@ -784,8 +768,9 @@ public class MiscTests : IDisposable
     [Fact]
     public void LevelUp_ShowsThePopupWithTheFeatureItUnlocks()
     {
-        bool unlocks = !mySingleton<MyFeatureManager>.Instance.CheckFeatureEnabled(UIConfig.ui_Shop_Tower, 0);
         Server(s => { s.player.level = Me.level = 10; s.player.exp = Me.exp = 990; s.player.exp_max = Me.exp_max = 1000; s.NewDay(); s.daily["energy"] = 1; s.todo_claimed.Remove(3); });
+        Features();
+        Assert.False(mySingleton<MyFeatureManager>.Instance.CheckFeatureEnabled(UIConfig.ui_Shop_Tower, 0));
         int energyMax = Me.energy_max;
         mySingleton<MyNetManager>.Instance.todolistController.Finish(3);
         UILevelUp ui = null;
@@ -793,11 +778,11 @@ public class MiscTests : IDisposable
         Assert.Equal(Lang("levelup_oldvalue_0", 10), ui.OldValues[0].text);
         Assert.Equal(Lang("levelup_newvalue", 11), ui.NewValues[0].text);
         Assert.Equal(Lang("levelup_oldvalue_2", energyMax), ui.OldValues[2].text);
-        if (unlocks)
-            Assert.Equal(Lang("levelup_oldvalue_4", "爬塔商店"), ui.OldValues[4].text);
+        Assert.Equal(Lang("levelup_oldvalue_4", "爬塔商店"), ui.OldValues[4].text);
         Assert.True(mySingleton<MyFeatureManager>.Instance.CheckFeatureEnabled(UIConfig.ui_Shop_Tower, 0));
         Tap(ui.ButtonClose);
         Server(s => { s.player.level = Me.level = 10; s.player.exp_max = Me.exp_max = 1000; s.player.hero_level = Me.hero_level = 10; });
+        Features();
     }
 
     [Fact]

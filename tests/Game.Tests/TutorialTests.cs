@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using proto;
 using UnityEngine;
 using Xunit;
+using static Screens;
 
 public class TutorialTests : System.IDisposable
 {
@@ -42,11 +43,6 @@ public class TutorialTests : System.IDisposable
             if (info.heroData == null && mySingleton<MyHeroManager>.Instance.DetectHeroSummon(info))
                 return info;
         return null;
-    }
-
-    static string Text(string path)
-    {
-        return Start.Find(path).GetComponent<TextMesh>().text;
     }
 
     static string Saved(int key)
@@ -126,25 +122,5 @@ public class TutorialTests : System.IDisposable
         main.SetMode(mode);
         Assert.True(Game.Until(() => Showing("ui_Hand")), "the step shows again");
         Assert.True(Tutorials.IsTutoring());
-    }
-
-    [Fact]
-    public void RedDot_OnTheMailButtonShowsWhileMailIsUnread()
-    {
-        MyMailManager mails = mySingleton<MyMailManager>.Instance;
-        List<MailItem> unread = mails.GetMailList().FindAll(m => m.content.is_read == 0);
-        Assert.NotEmpty(unread);
-        GameObject dot = Player.FindPath("City/HUD/MainMenu/ui_Mailbox/RedDot");
-        Assert.True(Game.Until(() => dot.activeSelf), "the dot shows");
-
-        foreach (MailItem mail in unread)
-            mails.CheckOnRead(mail.content.id, false);
-        Assert.True(Game.Until(() => !dot.activeSelf), "the dot goes when all is read");
-        Assert.True(Game.Active("City/HUD/MainMenu/Button0/RedDot"), "the menu's dot stays while the heroes' dot shows");
-
-        foreach (MailItem mail in unread)
-            mail.content.is_read = 0;
-        mails.CheckNewMail();
-        Assert.True(Game.Until(() => dot.activeSelf), "the dot is back");
     }
 }

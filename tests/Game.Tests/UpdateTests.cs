@@ -1,5 +1,9 @@
+using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using GameServer;
+using UnityEngine;
 using Xunit;
 
 /// <summary>The version check against the gateway's version text, and the patches the loading queue downloads.</summary>
@@ -21,11 +25,22 @@ public class UpdateTests
         Assert.Equal("1.0.2", SaveConfig.Get("Version"));
         Assert.Equal(NativePath.PersistentPath, NativePath.GetRealResPath("sounds/mainbgm.unity3d"));
 
+        // a second start on the same storage: the saved version, the version check, the loading queue
+        Dictionary<string, DateTime> files = Files();
         string version = GameInfo.Version;
         GameUtil.LastVersion();
         MyUpdateManager.Instance.InitConfig(ServerVersion);
         Assert.Equal(UpDateType.None, GameInfo.UpType);
+        GameStart.EnterCity();
+        Assert.True(Game.Until(() => Application.loadedLevel != GameStart.CityScene), "the loading scene runs");
+        Assert.True(Game.Until(() => Application.loadedLevel == GameStart.CityScene && Game.Active("City/HUD/Infos"), 30), "the town shows again");
+        Assert.Equal(files, Files());
         GameInfo.Version = version;
+    }
+
+    static Dictionary<string, DateTime> Files()
+    {
+        return Directory.GetFiles(NativePath.PersistentResPath, "*", SearchOption.AllDirectories).ToDictionary(f => f, File.GetLastWriteTimeUtc);
     }
 
     [Fact]

@@ -10,6 +10,8 @@ namespace GameServer
         static void CheckAccount(Session s, m_account_check_tos request)
         {
             bool ok = !string.IsNullOrEmpty(request.accid);
+            if (ok)
+                s.State.account = request.accid;
             s.Reply(PacketType.CheckAccount, new m_account_check_toc { result = ok ? 1 : 0, role_id = ok ? s.State.player.id : 0 });
         }
 

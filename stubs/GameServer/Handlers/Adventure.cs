@@ -27,7 +27,7 @@ namespace GameServer
         }
 
         /// <summary>Entries used in this round (the times bought back by resets left out).</summary>
-        public static int TimesUsed(DungeonInfo info, p_dungeon_state state)
+        static int TimesUsed(DungeonInfo info, p_dungeon_state state)
         {
             return state.times - state.reset * info.times;
         }
