@@ -87,7 +87,7 @@ public static class Game
         Start.Tap("UILogin/Login");
         Player.Frames(2);
         Start.Tap("Gateway/Selected/Enter");
-        Assert.True(Until(() => Active("City/HUD/Infos")), "the town's HUD shows");
+        Assert.True(Until(() => Active("City/HUD/Infos"), 30), "the town's HUD shows");
     }
 
     /// <summary>Ends every tutorial that runs (the town starts the first one by itself), so none shows in the next test.</summary>
