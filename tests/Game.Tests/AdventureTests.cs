@@ -393,7 +393,7 @@ public class AdventureTests : IDisposable
     }
 
     [Fact]
-    public void FindSkillTarget_AnAreaSkillTakesOnlyTheEnemiesInItsRange()
+    public void FindSkillTarget_AnAreaSkillTakesOnlyTheEnemiesInItsRange_ANormalAttackTheNearestAnywhere()
     {
         MyBattleManager battle = MyBattleManager.Instance;
         Hero knight = Unit(100, 0), near = Unit(100, 0), far = Unit(100, 0);
@@ -411,6 +411,10 @@ public class AdventureTests : IDisposable
             Assert.Equal(new object[] { near }, mySingleton<MySkillManager>.Instance.FindSkillTarget(knight, 1011, (int)BattleGroup.Left).ToArray());
             far.DefaultPosition = new Vector3(140, 0, 0);
             Assert.Equal(new object[] { near, far }, mySingleton<MySkillManager>.Instance.FindSkillTarget(knight, 1011, (int)BattleGroup.Left).ToArray());
+            near.DefaultPosition = new Vector3(348, 0, 0);
+            far.DefaultPosition = new Vector3(590, 0, 0);
+            Assert.Empty(mySingleton<MySkillManager>.Instance.FindSkillTarget(knight, 1011, (int)BattleGroup.Left));
+            Assert.Equal(new object[] { near }, mySingleton<MySkillManager>.Instance.FindSkillTarget(knight, 1, (int)BattleGroup.Left).ToArray());
         }
         finally
         {

@@ -165,6 +165,8 @@ public class ItemsTests : IDisposable
         Assert.Equal(owned.OrderByDescending(h => h.heroData.level).ThenBy(h => h.heroConfig.id), owned);
         Assert.Equal(rest.OrderByDescending(h => h.MaterialCurrent).ThenBy(h => h.heroConfig.id), rest);
         Assert.Equal("3/10", Items<UIHeroListItem>(ui.Uncollected).First(i => i.HeroInfo.heroConfig.id == 5).FragmentCount.text);
+        Assert.All(Items<UIHeroListItem>(ui.Collected).Where(i => i.HeroInfo.heroData != null), i => Assert.Equal(i.HeroInfo.heroData.star,
+            i.Stars.GetComponentsInChildren<UIStarItem>().Count(star => star.OnState.gameObject.activeInHierarchy)));
 
         Tap("ui_Heroes/Tabs/Rear");
         Player.Frames(3);

@@ -717,7 +717,7 @@ public class MiscTests : IDisposable
     // ---- player panel, name, avatar, level-up, awards, notices (issue 18) ----
 
     [Fact]
-    public void PlayerPanel_ShowsTheMe_ChangingTheNameAsksAndCosts()
+    public void PlayerPanel_ShowsTheMe_ChangingTheNameAsksAndCosts_ThePanelClosesAfter()
     {
         Server(s => { if (string.IsNullOrEmpty(s.player.name)) s.player.name = Me.playerName = "老玩家"; s.player.gold = Me.gold = 1000; });
         UIPlayerPanel ui = Open<UIPlayerPanel>("HUD/Head/ui_PlayerPanel");
@@ -743,6 +743,9 @@ public class MiscTests : IDisposable
         Assert.True(MessageBox(Lang("changename_tint")));
         Tap("MessageBox/ButtonOK");
         Assert.True(Game.Until(() => Me.playerName == chosen && Me.gold == 1000 - St.rename_cost), "the new name costs gold");
+        Assert.True(Game.Until(() => !Shown("ui_ChangeName")));
+        Tap("Masks/Mask_Pop");
+        Assert.True(Game.Until(() => !Shown("ui_PlayerPanel")), "the panel's mask closes it after the rename");
     }
 
     [Fact]

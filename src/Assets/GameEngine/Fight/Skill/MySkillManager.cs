@@ -345,8 +345,8 @@ public class MySkillManager : mySingleton<MySkillManager>
         int count = config.target_num > 0 ? Mathf.Min(config.target_num, candidates.Count) : candidates.Count;
         for (int i = 0; i < count; i++)
         {
-            //多个敌人只取攻击距离内的；最近的一个总在，施放者按它走位
-            if (i > 0 && enemy && Mathf.Abs(candidates[i].DefaultPosition.x - position.x) > config.att_area_region)
+            //多个敌人只取攻击距离内的；最近的一个总在，施放者按它走位；范围技能(target_num为0)只取距离内的
+            if ((i > 0 || config.target_num == 0) && enemy && Mathf.Abs(candidates[i].DefaultPosition.x - position.x) > config.att_area_region)
             {
                 break;
             }
