@@ -636,6 +636,8 @@ public class ItemsTests : IDisposable
         Assert.Equal(1, Goods.GetCountByTypeID(303));
         Assert.Equal(0, Goods.GetCountByTypeID(201));
         Assert.Equal(10000 - two.consume_value, Me.coin);
+        Player.Frames(3);
+        Assert.Equal(1, up.EquipIcon.Stars.GetComponentsInChildren<UIStarItem>().Count(star => star.OnState.gameObject.activeInHierarchy));
     }
 
     [Fact]
