@@ -98,6 +98,11 @@ public class ItemsTests : IDisposable
                 && St.heroes.All(h => { HeroInfo c = Heroes.getHeroInfo(h.id); return c != null && c.heroData.level == h.level && c.heroData.exp == h.exp && c.heroData.star == h.star; });
     }
 
+    static int LitStars(UIStars stars)
+    {
+        return stars.GetComponentsInChildren<UIStarItem>().Count(star => star.OnState.gameObject.activeInHierarchy);
+    }
+
     /// <summary>After the test changed the server's state: the client asks for its heroes and goods again.</summary>
     static void Sync()
     {
@@ -165,8 +170,7 @@ public class ItemsTests : IDisposable
         Assert.Equal(owned.OrderByDescending(h => h.heroData.level).ThenBy(h => h.heroConfig.id), owned);
         Assert.Equal(rest.OrderByDescending(h => h.MaterialCurrent).ThenBy(h => h.heroConfig.id), rest);
         Assert.Equal("3/10", Items<UIHeroListItem>(ui.Uncollected).First(i => i.HeroInfo.heroConfig.id == 5).FragmentCount.text);
-        Assert.All(Items<UIHeroListItem>(ui.Collected).Where(i => i.HeroInfo.heroData != null), i => Assert.Equal(i.HeroInfo.heroData.star,
-            i.Stars.GetComponentsInChildren<UIStarItem>().Count(star => star.OnState.gameObject.activeInHierarchy)));
+        Assert.All(Items<UIHeroListItem>(ui.Collected).Where(i => i.HeroInfo.heroData != null), i => Assert.Equal(i.HeroInfo.heroData.star, LitStars(i.Stars)));
 
         Tap("ui_Heroes/Tabs/Rear");
         Player.Frames(3);
@@ -637,7 +641,7 @@ public class ItemsTests : IDisposable
         Assert.Equal(0, Goods.GetCountByTypeID(201));
         Assert.Equal(10000 - two.consume_value, Me.coin);
         Player.Frames(3);
-        Assert.Equal(1, up.EquipIcon.Stars.GetComponentsInChildren<UIStarItem>().Count(star => star.OnState.gameObject.activeInHierarchy));
+        Assert.Equal(1, LitStars(up.EquipIcon.Stars));
     }
 
     [Fact]
