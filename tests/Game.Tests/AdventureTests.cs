@@ -141,7 +141,13 @@ public class AdventureTests : IDisposable
         UIDungeons ui = OpenDungeons();
         Tap(ui.LeftButton);
         Assert.True(Game.Until(() => Map(ui).transform.parent.name == "chapter_1_1"));
-        UIDungeonEntry entry = OpenEntry(Map(ui).Nodes[0]);
+        UIDungeonChapterNode_Base node = Map(ui).Nodes[0], copy = (UIDungeonChapterNode_Base)UnityEngine.Object.Instantiate(node);
+        copy.SetNodeData(node.Data);
+        UIDungeonEntry entry = OpenEntry(copy);
+        Assert.Equal(Dungeons.GetDungeonInfo(101).name, entry.Text_Title.text);
+        entry.Close();
+        UnityEngine.Object.Destroy(copy.gameObject);
+        entry = OpenEntry(node);
         DungeonInfo info = Dungeons.GetDungeonInfo(101);
         Assert.Equal(info.name, entry.Text_Title.text);
         Assert.Equal("6", entry.Text_Energy.text);
@@ -174,6 +180,11 @@ public class AdventureTests : IDisposable
         Assert.True(Game.Until(() => Bag(304) == scrolls - 1 - n), "N more scrolls are used");
         Assert.True(Game.Until(() => result.ButtonClose.gameObject.activeSelf, 20), "the sweep result finishes");
         Synced();
+
+        entry.Text_Desc.SetText(" \n ");
+        Assert.Equal("", entry.Text_Desc.textMesh.text);
+        entry.Text_Desc.lineWidth = 0.01f;
+        Assert.True(System.Threading.Tasks.Task.Run(() => entry.Text_Desc.SetText("ab")).Wait(5000), "a line narrower than a letter still ends");
     }
 
     [Fact]
@@ -214,6 +225,11 @@ public class AdventureTests : IDisposable
         Tap(locked.GetComponent<tk2dUIItem>());
         ChapterChestTips tips = (ChapterChestTips)typeof(UIDungeonChapterChest).GetField("_tips", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(locked);
         Assert.Contains(tips.GetComponentsInChildren<UIAwardItems>(), a => a.type == AwardItemType.awardsmall_gold && a.Count.text == "x50");
+        UIDungeonChapterChest copy = (UIDungeonChapterChest)UnityEngine.Object.Instantiate(locked);
+        copy.SetNodeData(locked.Data);
+        Tap(copy.UIItem);
+        Assert.NotNull(typeof(UIDungeonChapterChest).GetField("_tips", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(copy));
+        UnityEngine.Object.Destroy(copy.gameObject);
 
         UIDungeonChapterChest chest = Map(ui).Chests.Single(c => c.ID == 1);
         Assert.Equal(UIDungeonChapterNodeState.Current, chest.State);
@@ -266,6 +282,11 @@ public class AdventureTests : IDisposable
         Assert.Equal(Lang("dungeon_elite"), rows[3].Type.text);
         Tap(rows[3].UIItem);
         Assert.Equal(Lang("drop_query_locked"), mySingleton<MyUIManager>.Instance.UI_TextTint.Text.text);
+        SetDungeons(D(301, 1, 1));
+        mySingleton<MyUIManager>.Instance.UI_TextTint.Text.text = "";
+        Tap(rows[2].UIItem);
+        Assert.Equal(Lang("drop_query_locked"), mySingleton<MyUIManager>.Instance.UI_TextTint.Text.text);
+        SetDungeons();
 
         Tap(rows[0].UIItem);
         UIDungeons map = Shows<UIDungeons>();

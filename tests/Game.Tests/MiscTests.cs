@@ -189,9 +189,12 @@ public class MiscTests : IDisposable
     {
         Server(s => { s.NewDay(); s.daily["energy"] = 1; s.todo_claimed.Remove(3); s.vip_gift_day = 0; s.todo_claimed.Remove(6); });
         mySingleton<MyTodolistManager>.Instance.SetDirty();
+        Me.month_card_end_time = ServerTime.Time - 7200;
         UIToDoList ui = Open<UIToDoList>("HUD/MainMenu/ui_ToDoList");
         Assert.True(Game.Until(() => ui.Content.Items.Count > 0));
         List<UITodolistItem> rows = ui.Content.Items.Cast<UITodolistItem>().ToList();
+        UITodolistItem card = rows.First(r => r.TaskName.text == "月卡");
+        Assert.True(card.ButtonItem.gameObject.activeSelf && card.ButtonText.text == Lang("monthcard_renewal"), "a card ended two hours ago offers renewal");
         UITodolistItem energy = rows.First(r => r.TaskName.text == "补充体力");
         Assert.True(rows.IndexOf(energy) < rows.Count(r => r.Back_Completed.gameObject.activeSelf), "claimable ones lead");
         Assert.Equal("1/1", energy.TaskCount.text);
@@ -799,6 +802,9 @@ public class MiscTests : IDisposable
         Assert.Equal(new[] { AwardItemType.awardsmall_exp, AwardItemType.awardsmall_coin, AwardItemType.awardsmall_arenacoin, AwardItemType.awardsmall_goods }, items.Select(i => i.type));
         Assert.Equal(new[] { "x5", "x100", "x7", "x2" }, items.Select(i => i.Count.text));
         Assert.Equal("Item301", items[3].GoodsIcon.Icon.spriteName);
+        ui.SetAwards(new AwardData { coin = 50 });
+        Player.Frames(2);
+        Assert.Equal(new[] { "x50" }, ui.GetComponentsInChildren<UIAwardItems>().Select(i => i.Count.text));
         Tap(ui.Button);
         Assert.True(Game.Until(() => !ui.IsShow));
     }

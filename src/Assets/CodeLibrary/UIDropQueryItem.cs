@@ -21,7 +21,8 @@ public class UIDropQueryItem : UIGridItem
 	{
 		if (this.OnClick != null)
 		{
-			if (_state.dungeonState == null && _state != mySingleton<MyDungeonManager>.Instance.GetDungeonNext(_state.dungeonConfig.type).Value)
+			var next = mySingleton<MyDungeonManager>.Instance.GetDungeonNext(_state.dungeonConfig.type);
+			if (_state.dungeonState == null && (next == null || _state != next.Value))
 			{
 				mySingleton<MyUIManager>.Instance.UI_TextTint.Show(mySingleton<MyLanguageManager>.Instance.GetSysText("drop_query_locked"));
 			}

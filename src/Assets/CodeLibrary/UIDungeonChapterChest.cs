@@ -58,11 +58,11 @@ public class UIDungeonChapterChest : AbstractUIBase
 		if (UIItem == null)
 		{
 			UIItem = base.GetComponent<tk2dUIItem>();
-			UIItem.OnClick += OnItemClick;
 		}
 
 		if (UIItem != null)
 		{
+			UIItem.OnClick += OnItemClick;
 			UIItem.UpdateParent();
 		}
 	}
@@ -71,6 +71,7 @@ public class UIDungeonChapterChest : AbstractUIBase
 	{
 		if (UIItem != null)
 		{
+			UIItem.OnClick -= OnItemClick;
 			UIItem.RemoveParent();
 		}
 	}

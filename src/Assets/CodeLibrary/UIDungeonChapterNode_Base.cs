@@ -89,11 +89,11 @@ public class UIDungeonChapterNode_Base : AbstractUIBase
 		if (UIItem == null)
 		{
 			UIItem = base.GetComponent<tk2dUIItem>();
-			UIItem.OnClick += OnItemClick;
 		}
 
 		if (UIItem != null)
 		{
+			UIItem.OnClick += OnItemClick;
 			UIItem.UpdateParent();
 		}
 	}
@@ -102,6 +102,7 @@ public class UIDungeonChapterNode_Base : AbstractUIBase
 	{
 		if (UIItem != null)
 		{
+			UIItem.OnClick -= OnItemClick;
 			UIItem.RemoveParent();
 		}
 	}

@@ -57,7 +57,7 @@ public class UIDungeonDifficultyItem : UIGridItem
 					}
 					else
 					{
-						Debug.Log(mySingleton<MyLanguageManager>.Instance.GetSysText("dungeon_times_locked"));
+						mySingleton<MyUIManager>.Instance.UI_TextTint.Show(mySingleton<MyLanguageManager>.Instance.GetSysText("dungeon_times_locked"));
 					}
 				}
 				else

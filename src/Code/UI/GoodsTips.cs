@@ -53,6 +53,7 @@ public class GoodsTips : DockedTips
                             text += "\n";
                     }
                 }
+                text = text.TrimEnd('\n');
                 break;
             case GoodsType.Fragments:
                 text = StringUtil.Seperate(Regex.Unescape(_Info.Config.attr_desc), 30, "\n", out line);

@@ -111,7 +111,7 @@ public class UITodolistItem : UIGridItem
 
         switch(_data.config.id){
             case 10:
-                bool done = ServerTime.Time - mySingleton<PlayerInfo>.Instance.month_card_end_time > 4320;
+                bool done = ServerTime.Time - mySingleton<PlayerInfo>.Instance.month_card_end_time > 259200;
                 ButtonText.text = done ? mySingleton<MyLanguageManager>.Instance.GetSysText("monthcard_getted") : mySingleton<MyLanguageManager>.Instance.GetSysText("monthcard_renewal");
                 ButtonItem.gameObject.SetActive(!done);
                 break;

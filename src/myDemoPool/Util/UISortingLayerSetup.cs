@@ -29,8 +29,8 @@ public class UISortingLayerSetup : MonoBehaviour {
 			
 			if(child.renderer != null){
 				if(IgnoreUIMask){
-					if(child.renderer.materials.Length > 0){
-						if(child.renderer.materials[0].name == "DepthMask"){
+					if(child.renderer.sharedMaterials.Length > 0){
+						if(child.renderer.sharedMaterials[0].name == "DepthMask"){
 							continue;
 						}
 					}

@@ -13,6 +13,7 @@ namespace UnityEngine
 
         public Material material { get { return materials[0]; } set { materials[0] = value; } }
         public Material sharedMaterial { get { return material; } }
+        public Material[] sharedMaterials { get { return materials; } }
         public Material[] materials
         {
             get

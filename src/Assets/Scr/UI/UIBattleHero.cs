@@ -69,6 +69,7 @@ public class UIBattleHero : UIPanelBase {
 			//取消闪
 			if (mySequence != null) {
 				mySequence.Kill();
+				mySequence = null;
 			} 
 			redHp.gameObject.SetActive(false);
 		}

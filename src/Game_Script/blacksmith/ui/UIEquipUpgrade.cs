@@ -343,9 +343,8 @@ public class UIEquipUpgrade : UISubBase {
         Property_Desc.text = str1;
         Property_Before.text = string.Empty;
         Property_After.text = str3;
-        Property_After.gameObject.SetActive(_equipAfter.Star != _equipBefore.Star);
         if (_equipAfter != null) {
-            Property_After.gameObject.SetActive(true);
+            Property_After.gameObject.SetActive(_equipAfter.Star != _equipBefore.Star);
 
             Arrow.transform.localPosition = new Vector3(Arrow.transform.localPosition.x, -Property_Before.renderer.bounds.size.y / 2, Arrow.transform.localPosition.z);
         } else {

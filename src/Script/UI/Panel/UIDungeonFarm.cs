@@ -145,7 +145,6 @@ public class UIDungeonFarmResult : UIPopBase
             _tweenSequence.Play();
             ScrollArea.allowSwipeScrolling = false;
         }
-        _effectCompleted = false;
     }
 
     protected override void _OnMaskClick()

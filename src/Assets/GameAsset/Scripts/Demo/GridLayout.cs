@@ -35,7 +35,6 @@ public class GridLayout : MonoBehaviour {
 		ItemStride = ItemSize + Gap;
 
 		if(ScrollableArea != null){
-			ScrollableArea.OnScroll += _OnScroll;
 			_axes = ScrollableArea.scrollAxes;
 		}
 	}

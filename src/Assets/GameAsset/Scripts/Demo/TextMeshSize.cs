@@ -28,7 +28,7 @@ public class TextMeshSize : MonoBehaviour {
 	public void SetText(TextMesh textMesh, string text){
 		_numLines = 0;
 		
-		if(string.IsNullOrEmpty(text)){
+		if(string.IsNullOrEmpty(text) || text.Trim().Length == 0){
 			_size = Vector3.zero;
 			textMesh.text = string.Empty;
 			return;
@@ -45,7 +45,7 @@ public class TextMeshSize : MonoBehaviour {
 			_textSize = textMesh.renderer.bounds.size.x;
 		}
 
-		int lineSize = Mathf.FloorToInt(lineWidth / _textSize);
+		int lineSize = Mathf.Max(1, Mathf.FloorToInt(lineWidth / _textSize));
 		
 		string str2 = string.Empty;
 

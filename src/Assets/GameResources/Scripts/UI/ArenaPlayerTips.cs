@@ -36,6 +36,7 @@ public class ArenaPlayerTips : FloatingTips
         TextRank.text = playerTipData.rank.ToString();
         TextSuccTimes.text = playerTipData.succ_times.ToString();
         TextScore.text = playerTipData.score.ToString();
+        TextGuild.text = playerTipData.guild_name;
         Heroes.SetData(playerTipData.heroes);
         Heroes.ManualUpdate();
     }

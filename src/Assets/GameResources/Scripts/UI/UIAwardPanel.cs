@@ -128,7 +128,7 @@ public class UIAwardPanel : UIPopBase
             _awardItems.Add(lastItem);
         }
 
-        if (config.goods_tid.Length > 0)
+        if (config.goods_tid != null && config.goods_tid.Length > 0)
         {
             int len = config.goods_tid.Length;
             for (int i = 0; i < len; ++i)

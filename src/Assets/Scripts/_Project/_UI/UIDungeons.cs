@@ -116,9 +116,7 @@ public class UIDungeons : UIPanelBase, ITutorialActivator, IDungeonModule, ITabb
         {
             _type = type;
 
-            TabButton.OnChange -= OnTabChange;
             TabButton.SelectedIndex = (int)type - 1;
-            TabButton.OnChange += OnTabChange;
 
             SetToCurrent(type);
         }

@@ -75,6 +75,10 @@ public class UIMailboxContent : UIPopBase
                 SetAwards(_data.content);
                 Attachments.transform.localPosition = new Vector3(Attachments.transform.localPosition.x, Content.transform.localPosition.y - Content.renderer.bounds.size.y - 10, 0);
 
+                if (_firstSize <= 0 && _awardItems.Count > 0)
+                {
+                    _firstSize = _awardItems[0].Size.y + 15;
+                }
                 AttachmentBg.dimensions = new Vector2(AttachmentBg.dimensions.x, _firstSize * _awardItems.Count - AwardSortingSetup.transform.localPosition.y + 10);
                 ScrollableArea.ContentLength = -Attachments.transform.localPosition.y + AttachmentBg.dimensions.y + 10;
             }

@@ -154,6 +154,7 @@ public class UITowerItem : MonoBehaviour
 	
 	public void SetPassed()
 	{
+		HOTween.Kill(_props);
 		_props.Sat = 0.8f;
 		_props.Val = 0.8f;
 		_props.Update();

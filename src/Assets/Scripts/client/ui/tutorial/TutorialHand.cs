@@ -92,7 +92,7 @@ public class TutorialHand : TutorialDisplayBase
 		}
 	}
 
-	private void OnGUI()
+	private void LateUpdate()
 	{
 		Container.transform.position = Vector3.Lerp(Container.transform.position, _targetPosition, Time.unscaledDeltaTime * 10);
 	}

@@ -62,7 +62,7 @@ public class TutorialTrigger_UI : ITutorialTrigger
 	{
         try
         {
-            if (!UIItem.gameObject.activeInHierarchy)
+            if (!UIItem.gameObject.activeInHierarchy && (!_activated || TriggerConfig.lock_screen == 0))
             {
                 return;
             }

@@ -161,7 +161,7 @@ public class UIHeroDetails_Main : HeroDetailSubUI
                     {
                         var p = new proto.m_hero_upgrade_star_tos();
                         p.hero_id = _HeroInfo.id;
-						p.goods_list.Add(new proto.p_goods_list(){goods_id = starcol.List.First.Value.Id, num = starNumNeed});		
+						if (starNumNeed > 0) p.goods_list.Add(new proto.p_goods_list(){goods_id = starcol.List.First.Value.Id, num = starNumNeed});		
                         mySingleton<MyNetManager>.Instance.heroController.UpgradeStar(p); }
                 }, 0);
             }

@@ -27,6 +27,7 @@ public class UIBlacksmithEquips: UIPopBase
         _list.Sort(Comparar);
 
         Content.SetData(_list);
+        Content.OnItemClick -= OnContentItemClick;
         Content.OnItemClick += OnContentItemClick;
     }
     void OnContentItemClick(UIGridItem item)
