@@ -44,7 +44,7 @@ public static class Program
             {
                 Run(command);
             }
-            catch (ArgumentException e)
+            catch (Exception e) when (e is ArgumentException || e is IndexOutOfRangeException || e is FormatException)
             {
                 Console.WriteLine("! " + e.Message);
             }

@@ -341,6 +341,7 @@ public class AdventureTests : IDisposable
         Tap(embattle.StartButton);
 
         BattleSceneObject scene = Battle();
+        scene.AddHaloSkill(new SkillLvConfigInfo { id = 9901, config = new SkillConfig { obj = 1 }, effects = new List<EffectConfigInfo> { new EffectConfigInfo { type = 4, state = (int)global::State.AttrUp } } }, (int)BattleGroup.Left);
         Assert.Equal(3, MyBattleManager.Instance.leftHeros.Count);
         Assert.Equal("1/3", scene.GetComponentInChildren<UIGroupBattle>().Text_Stage.text);
         Hero knight = MyBattleManager.Instance.leftHeros.First(h => h.id == 101);
@@ -352,6 +353,7 @@ public class AdventureTests : IDisposable
         Assert.True(Game.Until(() => Game.Active("BattleScene/NextBattle"), 60), "the first wave falls");
         Start.Tap("BattleScene/NextBattle");
         Assert.True(Game.Until(() => scene.GetComponentInChildren<UIGroupBattle>().Text_Stage.text == "2/3" && MyBattleManager.Instance.rightHeros.Count > 0, 30), "the next wave comes");
+        Assert.True(MyBattleManager.Instance.rightHeros.All(m => m.buffState.Contains((int)global::State.AttrUp)), "the halo takes the new wave");
 
         FightToEnd();
         UIBattleSucc succ = Shows<UIBattleSucc>();
@@ -515,6 +517,17 @@ public class AdventureTests : IDisposable
                 Assert.InRange(dmg, 142, 158);
         }
         Assert.InRange(dodged, 10, 30);
+
+        Hero held = Unit(100, 0);
+        held.buffState = new List<int>();
+        held.buffList = new List<IBuff>();
+        EffectConfigInfo up = new EffectConfigInfo { type = 4, state = (int)global::State.AttrUp, param = 1, value = 50 };
+        held.AddHaloBuff(9902, up);
+        held.RemoveHaloBuff(9902);
+        held.AddHaloBuff(9902, up);
+        Assert.Equal(150, held.heroFightInfo.heroData.phy_att);
+        held.RemoveHaloBuff(9902);
+        Assert.Equal(100, held.heroFightInfo.heroData.phy_att);
     }
 
     // ---- tower (issue 17) ----

@@ -94,6 +94,17 @@ public class FrameworkTests
         Player.Frames(1);
         Assert.True(queue.AllFinished);
         Assert.Null(queue.Current);
+
+        BattlePreloadTask preload = new BattlePreloadTask { Heros = new System.Collections.ArrayList(), Effects = new System.Collections.ArrayList { 90001, 90002 }, Bgs = new System.Collections.ArrayList() };
+        TaskQueue battle = new TaskQueue();
+        battle.Add(preload);
+        battle.Add(new StepTask("fight", 1));
+        battle.Run();
+        Assert.True(Game.Until(() => UnitFactory.Instance.IsCache(90001)));
+        Assert.Same(preload, battle.Current);
+        Assert.False(preload.IsDone);
+        Assert.True(Game.Until(() => battle.AllFinished));
+        Assert.True(UnitFactory.Instance.IsCache(90002));
     }
 
     [Fact]

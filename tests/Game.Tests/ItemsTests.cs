@@ -408,6 +408,12 @@ public class ItemsTests : IDisposable
         SetStones(505, priest.heroConfig.materials[0]);
         Sync();
         Assert.True(Heroes.DetectHeroSummon(priest));
+
+        HeroGrowthConfig top = new HeroGrowthConfig { color = HeroColor.Green, lv = MyHeroManager.MAX_HERO_LEVEL, exp = 1 };
+        Heroes.InitHeroGrowthConfig(new HeroConfigCollection { HeroGrowthConfigList = new List<HeroGrowthConfig> { top } });
+        HeroGrowthConfig atMax = Heroes.GetGrowthConfig(HeroColor.Green, MyHeroManager.MAX_HERO_LEVEL);
+        Heroes.HeroGrowthConfigMap[HeroColor.Green][MyHeroManager.MAX_HERO_LEVEL] = null;
+        Assert.Same(top, atMax);
     }
 
     // ---- goods (issue 8) ----
@@ -533,6 +539,10 @@ public class ItemsTests : IDisposable
         Assert.Equal(Lang("compose_material_notenough"), Text("TextTint/Text"));
         Player.Wait(0.5f);
         Assert.Equal(9, Goods.GetCountByTypeID(202));
+
+        SetStones(202, 1000);
+        Sync();
+        Assert.Equal(1000, Goods.GetCountByTypeID(202));
     }
 
     [Fact]

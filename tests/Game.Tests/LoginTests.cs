@@ -25,6 +25,15 @@ public class LoginTests
         Assert.Equal(UIGateway.SERVER_ID, UserInfo.Instance.server_id);
         Assert.Equal("127.0.0.1", MyNetManager.Instance.ip);
         Assert.Equal(Game.Server.TcpPort, MyNetManager.Instance.port);
+
+        System.Diagnostics.Process play = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("dotnet", "Play.dll settings.json")
+            { WorkingDirectory = System.AppContext.BaseDirectory, RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true });
+        play.StandardInput.Write("wait x\ntap\nswipe Login 1\nquit\n");
+        play.StandardInput.Close();
+        string output = play.StandardOutput.ReadToEnd();
+        play.WaitForExit();
+        Assert.Equal(0, play.ExitCode);
+        Assert.Contains("> quit", output);
     }
 
     [Fact]

@@ -395,6 +395,8 @@ public class MiscTests : IDisposable
     {
         MyEnergyManager energy = mySingleton<MyEnergyManager>.Instance;
         int saved = Me.energy, last = energy.last_refresh_time, i = energy.ENERGY_INTERVAL;
+        long ms = ServerTime.TimeMillionSeconds;
+        Assert.InRange(ms, ServerTime.Time * 1000L - 1000, ServerTime.Time * 1000L);
         try
         {
             Me.energy = Me.energy_max - 5;

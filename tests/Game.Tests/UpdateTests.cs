@@ -36,6 +36,32 @@ public class UpdateTests
         Assert.True(Game.Until(() => Application.loadedLevel == GameStart.CityScene && Game.Active("City/HUD/Infos"), 30), "the town shows again");
         Assert.Equal(files, Files());
         GameInfo.Version = version;
+
+        MyResourceManager res = mySingleton<MyResourceManager>.Instance;
+        tk2dSpriteCollectionData icons = res.GetGoodsAtlas(), minis = res.GetArtMiniAtlas();
+        res.SetIconAtlas(null);
+        res.SetArtMini(null);
+        Misc.Core.Tasks.TaskQueue atlases = new Misc.Core.Tasks.TaskQueue();
+        atlases.Add(new PreloadingAtlasTask());
+        atlases.Run();
+        HashSet<tk2dSpriteCollectionData> seen = new HashSet<tk2dSpriteCollectionData>();
+        Assert.True(Game.Until(() => { seen.Add(res.GetArtMiniAtlas()); return atlases.AllFinished; }));
+        for (int f = 0; f < 3; f++, Player.Frame())
+            seen.Add(res.GetArtMiniAtlas());
+        res.SetIconAtlas(icons);
+        res.SetArtMini(minis);
+        seen.Remove(null);
+        Assert.Single(seen);
+
+        Misc.Networking.Rpc.Multiplicators.BundleLoaderBase loader = new Misc.Networking.Rpc.Multiplicators.BundleLoaderBase { Connector = mySingleton<MyHttpConnector>.Instance.NativeConnector };
+        string url = NativePath.GetRealResPath("atlas/icons.unity3d") + "atlas/icons.unity3d";
+        int calls = 0;
+        loader.Load(url, r => calls++);
+        Assert.True(Game.Until(() => calls == 1));
+        AssetBundle first = loader.Get(url);
+        loader.Load(url, r => calls++);
+        Assert.True(Game.Until(() => calls == 2));
+        Assert.Same(first, loader.Get(url));
     }
 
     static Dictionary<string, DateTime> Files()

@@ -94,6 +94,7 @@ public class MySoundManager : mySingleton<MySoundManager>
                 myDebug.Log("MySoundManager: no sound " + loading.Name);
                 _cache[loading.Name] = null;
             }
+            loading.Request.Dispose();
             foreach (KeyValuePair<Action<string>, bool> play in loading.Plays)
             {
                 Loaded(loading.Name, loading.Type, play.Value, play.Key);

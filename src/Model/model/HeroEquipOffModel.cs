@@ -32,7 +32,10 @@ namespace model
 			public override bool Update ()
 			{
 				if(result!=1)
+				{
+					mySingleton<MyUIManager>.Instance.UI_TextTint.Show(mySingleton<MyLanguageManager>.Instance.GetServerNotice(result));
 					return false;
+				}
 
 				UIBase topBase=mySingleton<MyUIManager>.Instance.UI_Control.CurrentLayer.GetTop();
 				if(topBase.Name==UIConfig.ui_HeroEquipList)

@@ -269,7 +269,7 @@ public class MyHeroManager : mySingleton<MyHeroManager>
         HeroGrowthConfig[] configs;
         if (HeroGrowthConfigMap.TryGetValue(color, out configs))
         {
-            if (lv + 1 < configs.Length)
+            if (lv < configs.Length)
             {
                 config = configs[lv];
             }

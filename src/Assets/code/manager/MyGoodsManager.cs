@@ -45,7 +45,7 @@ public class MyGoodsManager : mySingleton<MyGoodsManager>
             {
                 if (List.Count > 0)
                 {
-                    return List.Count > 1 ? List.Count : List.First.Value.Number;
+                    return List.Sum(node => node.Number);
                 }
                 return 0;
             }

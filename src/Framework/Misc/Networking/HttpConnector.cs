@@ -138,10 +138,13 @@ namespace Misc.Networking.Rpc
                     {
                         _running.Remove(token);
                         OnTimeout.Emit(token);
+                        token.Response.Dispose();
                     }
                 }
             }
             StartWaiting();
+            if (_running.Count == 0 && _waiting.Count == 0)
+                Dispose();
         }
     }
 }
@@ -155,6 +158,7 @@ namespace Misc.Networking.Rpc.Multiplicators
     public class TokenMultiplicator<T> where T : class
     {
         private readonly Dictionary<string, T> _loaded = new Dictionary<string, T>();
+        private readonly Dictionary<string, AsyncToken> _tokens = new Dictionary<string, AsyncToken>();
 
         public HttpConnector Connector { get; set; }
         public Func<WWW, T> ResponseExtractor { get; set; }
@@ -164,12 +168,21 @@ namespace Misc.Networking.Rpc.Multiplicators
             if (url.StartsWith("~"))
             {
                 url = url.Substring(1);
+                AssetBundle bundle = Get(url) as AssetBundle;
+                if (bundle != null)
+                    bundle.Unload(false);
                 _loaded.Remove(url);
+            }
+            else if (_loaded.ContainsKey(url))
+            {
+                callback(_tokens[url]);
+                return _tokens[url];
             }
             return Connector.Send(url, result =>
             {
                 AsyncToken token = (AsyncToken)result;
                 _loaded[url] = ResponseExtractor(token.Response);
+                _tokens[url] = token;
                 callback(token);
             });
         }
@@ -194,11 +207,13 @@ namespace Misc.Networking.Rpc.Multiplicators
         protected void Forget(string url)
         {
             _loaded.Remove(url);
+            _tokens.Remove(url);
         }
 
         public void UnloadAll()
         {
             _loaded.Clear();
+            _tokens.Clear();
         }
     }
 

@@ -530,6 +530,7 @@ public class BattleSceneObject : MonoBehaviour
         int id = LoadBg();
         SetNextHeroUnits();
         SetMonsterUnits(MyDungeonManager.Instance.GetMonList(id));
+        SetHaloSkill();
     }
 
     //战斗是否需要更换场景
@@ -869,6 +870,7 @@ public class BattleSceneObject : MonoBehaviour
         SkillLvConfigInfo info = MySkillManager.Instance.GetSkillConfig(id);
         if (group == (int)BattleGroup.Left)
         {
+            leftHaloSkillMap.Remove(id);
             if (info.config.obj == 1)
             {
                 list = MyBattleManager.Instance.rightHeros;
@@ -880,6 +882,7 @@ public class BattleSceneObject : MonoBehaviour
         }
         else
         {
+            rightHaloSkillMap.Remove(id);
             if (info.config.obj == 1)
             {
                 list = MyBattleManager.Instance.leftHeros;

@@ -307,7 +307,10 @@ public class Buff : IBuff
                 break;
             case State.Frost:
             case State.Slow:
-                _target.ReSetSubSpeed();
+                if (!_target.buffState.Contains((int)State.Frost) && !_target.buffState.Contains((int)State.Slow))
+                {
+                    _target.ReSetSubSpeed();
+                }
                 break;
             case State.Stone:
                 _target.ReSetStone();

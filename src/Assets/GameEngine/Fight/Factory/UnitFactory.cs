@@ -106,6 +106,7 @@ public class UnitFactory : mySingleton<UnitFactory>
             {
                 myDebug.Log("UnitFactory: " + loading.Request.url + ": " + loading.Request.error);
             }
+            loading.Request.Dispose();
             _resources[pair.Key] = resource;
             foreach (Action<UnitResource> callback in loading.Callbacks)
             {

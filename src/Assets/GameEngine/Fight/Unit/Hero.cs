@@ -326,12 +326,10 @@ public class Hero : MonoBehaviour, IAnimationReceiver
 
 	public void AddHaloBuff(int id, EffectConfigInfo info)
 	{
-		HaloBuff buff = new HaloBuff();
-
-		buff.SetBuff(this, null, info, 0);
-
 		if (!haloBuffs.ContainsKey(id))
 		{
+			HaloBuff buff = new HaloBuff();
+			buff.SetBuff(this, null, info, 0);
 			haloBuffs.Add(id, buff);
 		}
 	}
@@ -342,6 +340,7 @@ public class Hero : MonoBehaviour, IAnimationReceiver
 		{
 			HaloBuff buff = haloBuffs[id];
 			buff.Remove();
+			haloBuffs.Remove(id);
 		}
 	}
 

@@ -17,8 +17,8 @@ public static class ServerTime
     {
         get { return Mathf.FloorToInt(UnityEngine.Time.realtimeSinceStartup - _getTime) + _serverTime; }
     }
-    public static int TimeMillionSeconds
+    public static long TimeMillionSeconds
     {
-        get { return (_serverTime + Mathf.FloorToInt(UnityEngine.Time.realtimeSinceStartup - _getTime)) * 1000; }
+        get { return (_serverTime + Mathf.FloorToInt(UnityEngine.Time.realtimeSinceStartup - _getTime)) * 1000L; }
     }
 }

@@ -54,8 +54,6 @@ public class BattlePreloadTask : TaskBase
                 info.id = (int)Effects[i];
                 info.type = GameUtility.AssetBundleType.Effect;
                 loads.Enqueue(info);
-                UnitFactory.Instance.AssetBundleDownload((int)Effects[i],
-                   GameUtility.AssetBundleType.Effect, AssetBundleDownloadCallBack);
                 tmpRes.Add((int)Effects[i], true);
             }
         }

@@ -40,7 +40,7 @@ public class PreloadingAtlasTask : TaskBase
         }
         if (mySingleton<MyResourceManager>.Instance.GetArtMiniAtlas() == null)
         {
-            _urlList.Add(NativePath.GetRealResPath("atlas/icons.unity3d") + "atlas/art_minis.unity3d");
+            _urlList.Add(NativePath.GetRealResPath("atlas/art_minis.unity3d") + "atlas/art_minis.unity3d");
         }
         _total = _urlList.Count;
         _IsDone = false;
@@ -66,7 +66,7 @@ public class PreloadingAtlasTask : TaskBase
         }
         token.Response.assetBundle.Unload(false);
         _done++;
-        _isloading = false;
+        _isloading = _urlList.Count > 0;
     }
     public override void Run()
     {

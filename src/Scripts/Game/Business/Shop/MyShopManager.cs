@@ -87,6 +87,8 @@ public class MyShopManager : mySingleton<MyShopManager>
     private void ShopDisappearCallback (object key, object param)
     {
         ShopInfo shop = param as ShopInfo;
+        TimerManager.Instance.Remove(shop.UpdateKey);
+        shop.UpdateKey = null;
         _shopPool.Remove(shop.Id);
         mySingleton<MyModelManager>.Instance.AddModel(new ShopInfoModel()
         {

@@ -101,7 +101,7 @@ public class MyLanguageManager : mySingleton<MyLanguageManager>
         {
             str = Regex.Unescape(str);
         }
-        return str;
+        return str ?? string.Empty;
     }
 
     // 客户端错误提示
