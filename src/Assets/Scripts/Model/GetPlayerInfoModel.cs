@@ -102,7 +102,7 @@ namespace control
             Net.Send((ushort)PacketType.GetPlayerInfo);
         }
 
-        partial void CoreReplies(PacketType type, ref Model model)
+        partial void PlayerInfoReplies(PacketType type, ref Model model)
         {
             if (type == PacketType.GetPlayerInfo)
             {

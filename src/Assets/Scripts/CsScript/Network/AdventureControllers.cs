@@ -174,7 +174,7 @@ namespace control
             Net.Send((ushort)PacketType.Goods_Compose, new proto.m_goods_compose_tos { compose_id = config.compose_id, times = times });
         }
 
-        partial void AdventureReplies(PacketType type, ref Model model)
+        partial void ChestAndComposeReplies(PacketType type, ref Model model)
         {
             switch (type)
             {

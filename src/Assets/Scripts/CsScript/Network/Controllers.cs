@@ -42,13 +42,13 @@ namespace control
     {
         protected override void Replies(PacketType type, ref Model model)
         {
-            CoreReplies(type, ref model);
-            MiscReplies(type, ref model);
+            PlayerInfoReplies(type, ref model);
+            ServicesReplies(type, ref model);
             TutorialReplies(type, ref model);
         }
 
-        partial void CoreReplies(PacketType type, ref Model model);
-        partial void MiscReplies(PacketType type, ref Model model);
+        partial void PlayerInfoReplies(PacketType type, ref Model model);
+        partial void ServicesReplies(PacketType type, ref Model model);
         partial void TutorialReplies(PacketType type, ref Model model);
     }
 
@@ -56,14 +56,14 @@ namespace control
     {
         protected override void Replies(PacketType type, ref Model model)
         {
-            ItemsReplies(type, ref model);
-            AdventureReplies(type, ref model);
-            MiscReplies(type, ref model);
+            GoodsReplies(type, ref model);
+            ChestAndComposeReplies(type, ref model);
+            ShopReplies(type, ref model);
         }
 
-        partial void ItemsReplies(PacketType type, ref Model model);
-        partial void AdventureReplies(PacketType type, ref Model model);
-        partial void MiscReplies(PacketType type, ref Model model);
+        partial void GoodsReplies(PacketType type, ref Model model);
+        partial void ChestAndComposeReplies(PacketType type, ref Model model);
+        partial void ShopReplies(PacketType type, ref Model model);
     }
 }
 

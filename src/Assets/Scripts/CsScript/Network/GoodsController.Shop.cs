@@ -28,7 +28,7 @@ namespace control
             Net.Send((ushort)PacketType.Goods_ShopRefresh, new proto.m_goods_shop_refresh_tos { shop_id = shopId });
         }
 
-        partial void MiscReplies(PacketType type, ref Model model)
+        partial void ShopReplies(PacketType type, ref Model model)
         {
             switch (type)
             {

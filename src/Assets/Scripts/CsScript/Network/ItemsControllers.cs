@@ -84,7 +84,7 @@ namespace control
     }
 
     /// <summary>
-    /// 物品：列表、使用、出售、强化、升星（合成在 adventure 的分部里）
+    /// 物品：列表、使用、出售、强化、升星（宝箱和合成在另一个分部里）
     /// </summary>
     public partial class GoodsController
     {
@@ -124,7 +124,7 @@ namespace control
             Net.Send((ushort)PacketType.Goods_Upgrade, message);
         }
 
-        partial void ItemsReplies(PacketType type, ref Model model)
+        partial void GoodsReplies(PacketType type, ref Model model)
         {
             switch (type)
             {

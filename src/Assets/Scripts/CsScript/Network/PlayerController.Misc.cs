@@ -83,7 +83,7 @@ namespace control
             Net.Send((ushort)PacketType.ChargeGetFirstAward);
         }
 
-        partial void MiscReplies(PacketType type, ref Model model)
+        partial void ServicesReplies(PacketType type, ref Model model)
         {
             switch (type)
             {
