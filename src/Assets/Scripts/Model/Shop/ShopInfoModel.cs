@@ -89,7 +89,7 @@ namespace model
                 }
                 if (message.player.Count > 0)
                 {
-                    DC_MONEY_TYPE.DCStatLost(_cmd == 13006 ? "商店购买" : "商店刷新", message.player[0]);
+                    DC_MONEY_TYPE.DCStatLost(_cmd == (ushort)mypacket.PacketType.Goods_ShopBuy ? "商店购买" : "商店刷新", message.player[0]);
                     playerModel = new GetPlayerInfoModel();
                     playerModel.setData(message.player[0]);
                 }
@@ -100,7 +100,7 @@ namespace model
         {
             if (message.result == 1)
             {
-                if (_cmd == 13006)
+                if (_cmd == (ushort)mypacket.PacketType.Goods_ShopBuy)
                 {
                     mySingleton<MyNetManager>.Instance.goodsController.GetGoodsList(GoodsLocation.Backpack);
                 }
