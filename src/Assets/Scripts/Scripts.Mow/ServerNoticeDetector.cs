@@ -13,12 +13,12 @@ public class ServerNoticeDetector : MonoBehaviour
     public void Detect()
     {
         DateTime now;
-        DateTime dateTime;
+        DateTime lastNotice;
         try
         {
             int prefsValue = PlayerPrefs.GetInt(GameUtility.GetPlayerIdentifier("notice_timestamp"));
             now = GameUtility.GetDateTime(ServerTime.Time);
-            dateTime = GameUtility.GetDateTime(prefsValue);
+            lastNotice = GameUtility.GetDateTime(prefsValue);
         }
         catch (Exception ex)
         {
@@ -27,7 +27,7 @@ public class ServerNoticeDetector : MonoBehaviour
             return;
         }
 
-        if (now.Year > dateTime.Year || now.DayOfYear > dateTime.DayOfYear)
+        if (now.Year > lastNotice.Year || now.DayOfYear > lastNotice.DayOfYear)
         {
             _connector = new HttpConnector();
             _connector.Timeout = 8f;

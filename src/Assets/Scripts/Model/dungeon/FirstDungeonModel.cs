@@ -65,14 +65,14 @@ namespace model {
                     }
                 }
                 //加载怪物资源
-                DungeonInfo info2 = mySingleton<MyBattleManager>.Instance.GetCurrentDungeon();
+                DungeonInfo dungeonInfo = mySingleton<MyBattleManager>.Instance.GetCurrentDungeon();
 
-                DCLevels.begin(info2.id, info2.name + "(" + info2.id + ")");
-                int stageNum=info2.stages.Length;
+                DCLevels.begin(dungeonInfo.id, dungeonInfo.name + "(" + dungeonInfo.id + ")");
+                int stageNum=dungeonInfo.stages.Length;
 
                 for(int k = 0; k < stageNum; k++)
                 {
-					BattleStage stageConfig = mySingleton<MyDungeonManager>.Instance.GetBattleStage(info2.stages[k]);
+					BattleStage stageConfig = mySingleton<MyDungeonManager>.Instance.GetBattleStage(dungeonInfo.stages[k]);
 					string[] monsterIdArray = mySingleton<MyDungeonManager>.Instance.GetMonList(stageConfig.id);
 					
 					if(!sceneIdList.Contains(stageConfig.scene))
@@ -84,13 +84,13 @@ namespace model {
 						int mid = int.Parse(monsterIdArray[m]);
 						if(mid > 0)
 						{
-		                    MonsterConfig MG = mySingleton<MyHeroManager>.Instance.MonsterConfigMap[mid];  
-		                    if(!iconArray.Contains(MG.icon))
+		                    MonsterConfig monsterConfig = mySingleton<MyHeroManager>.Instance.MonsterConfigMap[mid];  
+		                    if(!iconArray.Contains(monsterConfig.icon))
 		                    {
-		                        iconArray.Add(MG.icon);
+		                        iconArray.Add(monsterConfig.icon);
 		                    }
 		                    
-		                    string effStrM = MG.effect_id;
+		                    string effStrM = monsterConfig.effect_id;
 		                    if(effStrM!="null")
 		                    {
 		                        string[] effIdRawM = effStrM.Split(",".ToCharArray());

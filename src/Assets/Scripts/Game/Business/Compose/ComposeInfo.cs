@@ -25,11 +25,11 @@ public class ComposeConfig
         get
         {
             int count = 999, i = 0, len = collections.Length;
-            float num = 0;
+            float need = 0;
             while (count > 0 && i < len)
             {
-                num = material_num[i];
-                count = Mathf.Min(count, Mathf.FloorToInt(collections[i].Count / num));
+                need = material_num[i];
+                count = Mathf.Min(count, Mathf.FloorToInt(collections[i].Count / need));
                 ++i;
             }
             return count;

@@ -69,8 +69,7 @@ public class MyLanguageManager : mySingleton<MyLanguageManager>
     public string GetRandomText(string key)
     {
         string[] words = GetSysTextArray(key);
-        string word = words[UnityEngine.Random.Range(0, words.Length)];
-        return word;
+        return words[UnityEngine.Random.Range(0, words.Length)];
     }
 
 

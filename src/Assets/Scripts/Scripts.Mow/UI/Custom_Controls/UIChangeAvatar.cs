@@ -15,9 +15,9 @@ public class UIChangeAvatar : UIPopBase
         HeroAvatars.OnItemClick += OnAvatarItemClick;
     }
 
-    private void OnAvatarItemClick(UIGridItem obj)
+    private void OnAvatarItemClick(UIGridItem gridItem)
     {
-        UIAvatarItem item = obj as UIAvatarItem;
+        UIAvatarItem item = gridItem as UIAvatarItem;
         mySingleton<MyNetManager>.Instance.playerController.ChangeAvatar(item.Data.avatar_id);
         Close();
     }
@@ -41,8 +41,8 @@ public class UIChangeAvatar : UIPopBase
         {
             string heads = mySingleton<MyConfigManager>.Instance.GetGameConfig("role_create_avatar_list");
             heads = GameUtility.ReplaceJSONArray(heads);
-            int[] array = JsonMapper.ToObject<int[]>(heads);
-            foreach (var item in array)
+            int[] avatarIds = JsonMapper.ToObject<int[]>(heads);
+            foreach (var item in avatarIds)
             {
                 _list_basic.Add(new UIAvatarItemData() { avatar_id = item });
             }

@@ -77,8 +77,8 @@ public class UIServerNotice : UIPopBase
     {
         base._OnDestroy();
     }
-    public void SetNotice(string p)
+    public void SetNotice(string text)
     {
-        Content.text = p;
+        Content.text = text;
     }
 }
