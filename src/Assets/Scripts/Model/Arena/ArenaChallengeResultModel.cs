@@ -31,7 +31,7 @@ namespace model {
 
             if(message.result==1)
             {
-                if(message.battle_result==1)
+                if(message.battle_result==(int)BattleResult.Win)
                 {
                     UIBattleSucc succUI=mySingleton<MyUIManager>.Instance.UI_Control.ShowUI(UIConfig.ui_BattleSucc) as UIBattleSucc;
                     succUI.SetHeroes(mySingleton<MyHeroManager>.Instance.GetFormation(BattleType.ArenaChallenge));

@@ -28,7 +28,7 @@ namespace model {
              
             if(message.result == 1)
             {
-                if(message.battle_result == 1)
+                if(message.battle_result == (int)BattleResult.Win)
                 {
                     mySingleton<MyDungeonManager>.Instance.InitState(message.dungeon_state);
                     
@@ -49,7 +49,7 @@ namespace model {
 
         public override bool Update()
         {
-            if(message.battle_result == 1)
+            if(message.battle_result == (int)BattleResult.Win)
             {
                 UIBattleSucc succUI=mySingleton<MyUIManager>.Instance.UI_Control.ShowUI(UIConfig.ui_BattleSucc) as UIBattleSucc;
                 succUI.SetDrops(mySingleton<MyBattleManager>.Instance.DropList);
