@@ -24,7 +24,7 @@ public class UIHeroEquipMini : UIGridItem {
 		{
 			if(Avail != null)
 			{
-				Avail.SetActive(mySingleton<MyGoodsManager>.Instance.EquipSubtypeFreeExists(10 + Index));
+				Avail.SetActive(mySingleton<MyGoodsManager>.Instance.EquipSubtypeFreeExists((int)EquipType.Weapon + Index));
 			}
 			Icon.gameObject.SetActive(false);
 		}
