@@ -48,7 +48,7 @@ public class UIHeroSkillItem : UIGridItem
 	
 	protected override void DoSetData(IGridDataHolder data)
 	{
-		var temp = _info;
+		var previous = _info;
 		
 		_info = data as UISkillItem;
 		if(_info == null)
@@ -124,7 +124,7 @@ public class UIHeroSkillItem : UIGridItem
 			ButtonMask.SetActive(true);
 		}
 		
-		if(temp != null && temp.skill_config.config.id == _info.skill_config.config.id && temp.skill_config.lv < _info.skill_config.lv)
+		if(previous != null && previous.skill_config.config.id == _info.skill_config.config.id && previous.skill_config.lv < _info.skill_config.lv)
 		{
 			if(_effect != null)
 			{

@@ -263,7 +263,7 @@ public class UIDungeonEntry : UIPanelBase, ITutorialActivator, IDungeonModule
 			AchievedStars.SetValueWithoutAnimation(_dungeonState.dungeonState == null ? 0 : _dungeonState.dungeonState.star);
 			
 			int stageCount = _dungeonState.dungeonConfig.stages.Length;
-			List<int> vibi = new List<int>();
+			List<int> monsterIds = new List<int>();
 			List<IGridDataHolder> monsters = new List<IGridDataHolder>();;
 			MonsterConfig bossmonster = null;
 			for (int i = stageCount - 1; i < stageCount; ++i)
@@ -273,7 +273,7 @@ public class UIDungeonEntry : UIPanelBase, ITutorialActivator, IDungeonModule
 				foreach (string txt in mon_list)
 				{
 					int monid = int.Parse(txt);
-					if (monid == 0 || vibi.Contains(monid))
+					if (monid == 0 || monsterIds.Contains(monid))
 					{
 						continue;
 					}
@@ -287,7 +287,7 @@ public class UIDungeonEntry : UIPanelBase, ITutorialActivator, IDungeonModule
 						}
 						else
 						{
-							vibi.Add(monid);
+							monsterIds.Add(monid);
 							monsters.Add(m);
 						}
 					}

@@ -133,7 +133,7 @@ public class UIDungeons : UIPanelBase, ITutorialActivator, IDungeonModule, ITabb
     private void SetChapter(LinkedListNode<DungeonChapter> chapter)
     {
         var last = _current;
-        int type = 0;
+        int direction = 0;
         if (_current != null)
         {
             if (!_current.TweenCompleted)
@@ -143,12 +143,12 @@ public class UIDungeons : UIPanelBase, ITutorialActivator, IDungeonModule, ITabb
             if (_current.Chapter.Previous == chapter)
             {
                 _current.Remove(RightPosition);
-                type = 1;
+                direction = 1;
             }
             else if (_current.Chapter.Next == chapter)
             {
                 _current.Remove(LeftPosition);
-                type = -1;
+                direction = -1;
             }
             else
             {
@@ -162,9 +162,9 @@ public class UIDungeons : UIPanelBase, ITutorialActivator, IDungeonModule, ITabb
         {
             _current.SetQuery(_queryState);
             _current.SetChapter(chapter);
-            if (last != null && type != 0)
+            if (last != null && direction != 0)
             {
-                _current.Show(type == -1 ? RightPosition : LeftPosition);
+                _current.Show(direction == -1 ? RightPosition : LeftPosition);
             }
             else
                 _current.Show();
