@@ -257,7 +257,7 @@ public class Hero : MonoBehaviour, IAnimationReceiver
 		this.currentEffect = "skill1";
         moveSpeed = this.heroFightInfo.heroData.speed;
 		
-        attackAnimationTime = (float)this.heroFightInfo.heroData.att_speed * 0.001f;
+        attackAnimationTime = this.heroFightInfo.heroData.att_speed * 0.001f;
 		this.attackAnimationTimer = 3f;
 
 		skillCds = new List<SkillCountDown>();
@@ -278,23 +278,23 @@ public class Hero : MonoBehaviour, IAnimationReceiver
 				cd.maxTime = info.config.cd;
 				cd.remainTime = 0f;
 				cd.index = i;
-				if (info.config.is_big == 2 && info.config.type != 9 && info.config.type != 11)
+				if (info.config.is_big == 2 && info.config.type != (int)SkillType.Passive && info.config.type != (int)SkillType.Halo)
 				{
 					skillCds.Add(cd);
 				}
 				
-				if (info.config.type == 11)
+				if (info.config.type == (int)SkillType.Halo)
 				{
                     haloSkills.Add(info.id);
 					unitRoot.AddHaloSkill(info, group);
 				}
 
-				if (info.config.type == 12)
+				if (info.config.type == (int)SkillType.Opening)
 				{
 					startSkill = info.id;
 				}
 
-				if (info.config.type == 14)
+				if (info.config.type == (int)SkillType.Trigger)
 				{
 					triggerSkill = info.id;
 					triggerCd = cd;
@@ -440,7 +440,7 @@ public class Hero : MonoBehaviour, IAnimationReceiver
 			//开场行进动画
 			float start;
 			float end;
-			if (group == 1)
+			if (group == (int)BattleGroup.Left)
 			{
                 start = -590f;
 				end = -430f;
@@ -453,7 +453,7 @@ public class Hero : MonoBehaviour, IAnimationReceiver
             DefaultPosition = new Vector3(start, movePos.y, movePos.z);
 			endMovePos = new Vector3(end, movePos.y, movePos.z);
 			updateRow();
-			if (group == 2)
+			if (group == (int)BattleGroup.Right)
 			{
 				Dir = -1;
 			}
@@ -533,12 +533,12 @@ public class Hero : MonoBehaviour, IAnimationReceiver
 	#region 攻击、技能
 	public void AttackExec()
 	{
-        if (group == 1 && defaultPosition.x < -430f && attackCount == 0 && hitCount == 0)
+        if (group == (int)BattleGroup.Left && defaultPosition.x < -430f && attackCount == 0 && hitCount == 0)
         {
             return;
         }
 
-        if (group == 2 && defaultPosition.x > 430f && attackCount == 0 && hitCount == 0)
+        if (group == (int)BattleGroup.Right && defaultPosition.x > 430f && attackCount == 0 && hitCount == 0)
         {
             return;
         }
@@ -599,7 +599,7 @@ public class Hero : MonoBehaviour, IAnimationReceiver
                 {
                     SkillLvConfigInfo slci = mySingleton<MySkillManager>.Instance.GetSkillConfig(cd.id);
 
-                    if (slci.config.type== 14)
+                    if (slci.config.type== (int)SkillType.Trigger)
                     {
                         continue;
                     }
@@ -629,7 +629,7 @@ public class Hero : MonoBehaviour, IAnimationReceiver
 			currentSkill = useSkillId;
 			Hero target = (Hero)attackTargets[0];
 			float distance = getDistance(gameObject.transform.localPosition, target.gameObject.transform.localPosition, group);
-            if (distance <= sInfo.config.att_area_region || sInfo.config.type == 8 || sInfo.config.type == 6)
+            if (distance <= sInfo.config.att_area_region || sInfo.config.type == (int)SkillType.AOE || sInfo.config.type == (int)SkillType.Shockwave)
 			{
 				MoveStop(true);
 				attackCount = attackCount + 1;
@@ -706,7 +706,7 @@ public class Hero : MonoBehaviour, IAnimationReceiver
 			attacking = true;
             if (mySingleton<MyBattleManager>.Instance.battleType == BattleType.Normal || mySingleton<MyBattleManager>.Instance.battleType == BattleType.First)
             {
-                if (group == 1)
+                if (group == (int)BattleGroup.Left)
                 {
                     //只有在战斗模式的时候有大招资格
                     unitRoot.SetLagerSkillPause(this);                
@@ -815,13 +815,13 @@ public class Hero : MonoBehaviour, IAnimationReceiver
 		ushort g = group;
 		if (buffState.Contains((int)State.Charm))
 		{
-            if (group == 1)
+            if (group == (int)BattleGroup.Left)
             {
-                g =2;
+                g = (ushort)BattleGroup.Right;
             }
             else
             {
-                g = 1;
+                g = (ushort)BattleGroup.Left;
             }
 		}
 
@@ -908,7 +908,7 @@ public class Hero : MonoBehaviour, IAnimationReceiver
 	private bool isOverlap()
 	{
 		int counts;
-		if (group == 1)
+		if (group == (int)BattleGroup.Left)
 		{
 			counts = unitRoot.leftCounts[heroFightInfo.row - 1];
 		}
@@ -984,13 +984,13 @@ public class Hero : MonoBehaviour, IAnimationReceiver
 					ushort g = group;
 					if (buffState.Contains((int)State.Charm))
 					{
-						if (group == 1)
+						if (group == (int)BattleGroup.Left)
 					{
-							g =2;
+							g = (ushort)BattleGroup.Right;
 					}
 					else
 					{
-							g = 1;
+							g = (ushort)BattleGroup.Left;
 						}
 					}
 
@@ -1018,7 +1018,7 @@ public class Hero : MonoBehaviour, IAnimationReceiver
 	{
 		float vec = 0f;
 		int count;
-		if (group == 1)
+		if (group == (int)BattleGroup.Left)
 		{
 			count = unitRoot.leftCounts[heroFightInfo.row - 1];
 		}
@@ -1051,7 +1051,7 @@ public class Hero : MonoBehaviour, IAnimationReceiver
 
 	    if (isOverLap)
 	    {
-	        if (DefaultPosition.x < -512 || DefaultPosition.x > 512)
+	        if (DefaultPosition.x < -MyBattleManager.ScreenHalfWidth || DefaultPosition.x > MyBattleManager.ScreenHalfWidth)
 	        {
                 MoveStop();
                 DefaultPosition = moveTo;
@@ -1065,7 +1065,7 @@ public class Hero : MonoBehaviour, IAnimationReceiver
 	private float getDistance(Vector3 t1, Vector3 t2, int group)
 	{
 		float distance;
-		if (group == 1)
+		if (group == (int)BattleGroup.Left)
 		{
 			distance = t2.x - t1.x;
 		}
@@ -1306,7 +1306,7 @@ public class Hero : MonoBehaviour, IAnimationReceiver
             //脆弱不会因为致命一击而死
 			AddMp(-1000);
 			attacker.AddMp(300);
-            if (attacker.group == 1)
+            if (attacker.group == (int)BattleGroup.Left)
             {
                 attacker.ShowWord(mySingleton<MyLanguageManager>.Instance.GetSysText("Kill"), 3);
             }
@@ -1691,7 +1691,7 @@ public class Hero : MonoBehaviour, IAnimationReceiver
         SkillLvConfigInfo sInfo = mySingleton<MySkillManager>.Instance.GetSkillConfig(currentSkill);
         if (sInfo.config.obj == 2)
         {
-            if (group == 1)
+            if (group == (int)BattleGroup.Left)
             {
                 Dir = 1;
             }
@@ -1907,7 +1907,7 @@ public class Hero : MonoBehaviour, IAnimationReceiver
 				{
 					uiHero.setUse(true);
 				}
-				if (group == 2 && unitRoot.BigState != 1)
+				if (group == (int)BattleGroup.Right && unitRoot.BigState != (int)BattleGroup.Left)
 				{
 					UseLargeSkill();
 				}
