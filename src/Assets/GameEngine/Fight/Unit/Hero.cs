@@ -233,16 +233,16 @@ public class Hero : MonoBehaviour, IAnimationReceiver
 		unitSpriteAnimation = unitSprite.GetComponent<BoneAnimationUnit>();
 		unitSpriteAnimation.AttachReceiver(this);
 
-		EffectUnit[] temp = this.GetComponentsInChildren<EffectUnit>();
+		EffectUnit[] effects = this.GetComponentsInChildren<EffectUnit>();
 
-        for (int i = 0; i < temp.Length; i++)
+        for (int i = 0; i < effects.Length; i++)
         {
-            if (temp[i].transform.gameObject.name == "fumo" || temp[i].transform.gameObject.name == "bigattack")
+            if (effects[i].transform.gameObject.name == "fumo" || effects[i].transform.gameObject.name == "bigattack")
             {
-                temp[i].gameObject.SetActive(false);
+                effects[i].gameObject.SetActive(false);
             }
-            temp[i].ename = temp[i].transform.gameObject.name;
-            effectChilds.Add(temp[i].transform.gameObject.name, temp[i]);
+            effects[i].ename = effects[i].transform.gameObject.name;
+            effectChilds.Add(effects[i].transform.gameObject.name, effects[i]);
         }
 
 		buffList = new List<IBuff>();
@@ -779,20 +779,20 @@ public class Hero : MonoBehaviour, IAnimationReceiver
 			playEffects.Remove (effectS);
 		}
         currentEffect = sname;
-		EffectUnit effect2 = getEffectByName(sname);
-		if (effect2 != null)
+		EffectUnit newEffect = getEffectByName(sname);
+		if (newEffect != null)
         {
-			effect2.Stop();
-            effect2.Play();
-            playEffects.Add(effect2);
+			newEffect.Stop();
+            newEffect.Play();
+            playEffects.Add(newEffect);
 		}
 
-		EffectUnit effect3 = getEffectByName(sname + "s");
-		if (effect3 != null)
+		EffectUnit newEffectS = getEffectByName(sname + "s");
+		if (newEffectS != null)
 		{
-			effect3.Stop();
-			effect3.Play();
-			playEffects.Add(effect3);
+			newEffectS.Stop();
+			newEffectS.Play();
+			playEffects.Add(newEffectS);
 		}
 	}
 
@@ -1016,7 +1016,7 @@ public class Hero : MonoBehaviour, IAnimationReceiver
 
 	private void MoveToTarget(float moveDis, bool isOverLap = false)
 	{
-		float vec = 0f;
+		float y = 0f;
 		int count;
 		if (group == (int)BattleGroup.Left)
 		{
@@ -1031,23 +1031,23 @@ public class Hero : MonoBehaviour, IAnimationReceiver
 		{
 			if (index == 1)
 			{
-				vec = unitRoot.MaxY;
+				y = unitRoot.MaxY;
 			}
 			else if (index == 2)
 			{
-				vec = unitRoot.MinY;
+				y = unitRoot.MinY;
 			}
 			else
 			{
-                vec = unitRoot.MaxY + (unitRoot.AveY) / (count - 1) * (index - 2);
+                y = unitRoot.MaxY + (unitRoot.AveY) / (count - 1) * (index - 2);
 			}
 		}
 		else
 		{
-			vec = DefaultPosition.y;
+			y = DefaultPosition.y;
 		}
 
-        Vector3 moveTo = new Vector3(DefaultPosition.x + moveDis, vec, DefaultPosition.z);
+        Vector3 moveTo = new Vector3(DefaultPosition.x + moveDis, y, DefaultPosition.z);
 
 	    if (isOverLap)
 	    {
@@ -1369,8 +1369,7 @@ public class Hero : MonoBehaviour, IAnimationReceiver
 		WordTextUnit text = tempObj.GetComponent<WordTextUnit>();
         SetText(tempObj, new Vector3(0f, 160f, 0f) , 0, 0);
 
-		string temp = str;
-		text.show(temp, index);
+		text.show(str, index);
 	}
 	#endregion
 	#region 恢复
@@ -1603,9 +1602,9 @@ public class Hero : MonoBehaviour, IAnimationReceiver
 
 	//临时攻击力
 	private int tempAtt = 0;
-	public void StealAttPhy(int temp)
+	public void StealAttPhy(int rate)
 	{
-		float point = heroFightInfo.heroData.phy_att * (temp * 0.0001f);
+		float point = heroFightInfo.heroData.phy_att * (rate * 0.0001f);
 		tempAtt = (int)point;
 		heroFightInfo.heroData.phy_att += tempAtt;
 	}
@@ -1766,17 +1765,15 @@ public class Hero : MonoBehaviour, IAnimationReceiver
     }
 
     public string PlayByIndex(int index){
-		string animName = unitSpriteAnimation.Play(index, hitEnd);
-        return animName;
+		return unitSpriteAnimation.Play(index, hitEnd);
     }
 	private EffectUnit getEffectByName(string str)
 	{
-		EffectUnit effect = null;
 		if (effectChilds.ContainsKey(str))
 		{
 			return effectChilds[str];
 		}
-		return effect;
+		return null;
 	}
 
 
@@ -1892,13 +1889,13 @@ public class Hero : MonoBehaviour, IAnimationReceiver
 
 	private void updateUiHero()
 	{
-		Hero u = null;
-		ArrayList al = mySingleton<MySkillManager>.Instance.FindSkillTarget(this, largeSkill, group);
-		if (al.Count > 0)
+		Hero target = null;
+		ArrayList targets = mySingleton<MySkillManager>.Instance.FindSkillTarget(this, largeSkill, group);
+		if (targets.Count > 0)
 		{
-			u = (Hero)al[0];
+			target = (Hero)targets[0];
 		}
-		if (u != null && !isDy && !unitRoot.isCanGoNext && defaultPosition.x > -500f && defaultPosition.x < 500f)
+		if (target != null && !isDy && !unitRoot.isCanGoNext && defaultPosition.x > -500f && defaultPosition.x < 500f)
 		{
 			isUseBig = true;
 			if (isUseSkill())
