@@ -26,12 +26,11 @@ public class UIDropQuery : UIPopBase
 
 	public void SetData (int goods_tid)
 	{
-		var configs = mySingleton<MyGoodsManager>.Instance.GetComposeConfigByMaterialId(goods_tid);
-		if (configs == null)
+		ComposeConfig config = mySingleton<MyGoodsManager>.Instance.GetComposeConfigByMaterialId(goods_tid);
+		if (config == null)
 		{
 			return;
 		}
-		ComposeConfig config = configs;
 		SetData(goods_tid, config);
 	}
 
@@ -62,7 +61,7 @@ public class UIDropQuery : UIPopBase
 		this.NoDrop.gameObject.SetActive(glist.Count == 0);
 	}
 
-	void OnContentItemClick (UIGridItem obj)
+	void OnContentItemClick (UIGridItem item)
 	{
 	}
 }

@@ -38,7 +38,7 @@ public class TextMeshSize : MonoBehaviour {
 
 		char[] separator = {'\n'};
 		string[] lines = text.Split(separator);
-		int num = lines.Length;
+		int lineCount = lines.Length;
 		textMesh.text = text.Substring(0, 1);
 
 		if(_textSize <= 0){
@@ -47,10 +47,10 @@ public class TextMeshSize : MonoBehaviour {
 
 		int lineSize = Mathf.Max(1, Mathf.FloorToInt(lineWidth / _textSize));
 		
-		string str2 = string.Empty;
+		string wrapped = string.Empty;
 
 
-		for(int i=0; i < num; ++i){
+		for(int i=0; i < lineCount; ++i){
 			string line = lines[i].Trim();
 
 			while(line.Length > 0){
@@ -65,17 +65,17 @@ public class TextMeshSize : MonoBehaviour {
 				}
 
 				
-				if(string.IsNullOrEmpty(str2)){
+				if(string.IsNullOrEmpty(wrapped)){
 					_numLines++;
-					str2 = newLine;
+					wrapped = newLine;
 				}else{
 					_numLines++;
-					str2 = str2 + "\n" + newLine;
+					wrapped = wrapped + "\n" + newLine;
 				}
 			}
 		}
 
-		textMesh.text = str2;
+		textMesh.text = wrapped;
 		
 		_size = textMesh.renderer.bounds.size;
 	}

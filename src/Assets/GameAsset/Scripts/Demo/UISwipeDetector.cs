@@ -57,10 +57,10 @@ public class UISwipeDetector : MonoBehaviour {
 
 	void BackgroundButtonRelease() {
 		if (isBackgroundButtonDown) {
-			Vector3 pos2 = transform.InverseTransformPoint(CalculateClickWorldPos(backgroundUIItem));
+			Vector3 releasePos = transform.InverseTransformPoint(CalculateClickWorldPos(backgroundUIItem));
 
 			if(OnSwipe != null){
-				OnSwipe(pos2 - swipeScrollingPressDownStartLocalPos);
+				OnSwipe(releasePos - swipeScrollingPressDownStartLocalPos);
 			}
 		}
 

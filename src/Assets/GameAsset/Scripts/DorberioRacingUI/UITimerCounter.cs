@@ -155,7 +155,6 @@ public class UITimerCounter : MonoBehaviour {
 
 	private string DefaultFormater(TimeSpan timeSpan, string format){
 		int hours = timeSpan.Days * 24 + timeSpan.Hours;
-		string str2 = string.Format(format, hours, timeSpan.Minutes, timeSpan.Seconds);
-		return str2;
+		return string.Format(format, hours, timeSpan.Minutes, timeSpan.Seconds);
 	}
 }

@@ -13,9 +13,9 @@ public class UIToggleGroupEx : MonoBehaviour {
 		
 		if(TabTexts.Length > 0){
 			if(group.ToggleBtns.Length == TabTexts.Length){
-				int num = group.ToggleBtns.Length;
+				int count = group.ToggleBtns.Length;
 				
-				for(int i=0; i < num; ++i){
+				for(int i=0; i < count; ++i){
 					var ctrl = group.ToggleBtns[i] as UIToggleControl;
 					ctrl.descriptionTextMesh.text = TabTexts[i];
 				}
