@@ -14,6 +14,6 @@ public class UIBattleFail : UIPanelBase
     }
     void OnButtonClick()
     {
-        (mySingleton<MyUIManager>.Instance.UI_Control.ShowUI(UIConfig.ui_Loading) as UILoading).LoadScene(2, null);
+        (mySingleton<MyUIManager>.Instance.UI_Control.ShowUI(UIConfig.ui_Loading) as UILoading).LoadScene(GameStart.CityScene, null);
     }
 }

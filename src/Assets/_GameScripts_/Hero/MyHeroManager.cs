@@ -131,7 +131,7 @@ public class MyHeroManager : mySingleton<MyHeroManager>
                             data.unlockedSkills = new List<int>();
                             data.old_hero = info.heroData;
                             SkillUnlockDataList.Enqueue(data);
-                            if(Application.loadedLevel == 2)
+                            if(Application.loadedLevel == GameStart.CityScene)
                             {
                                 _updateTimes = 2;
                                 MySystemManager.Instance.UpdateSignal.Connect(ShowSkillUnlock);
@@ -168,7 +168,7 @@ public class MyHeroManager : mySingleton<MyHeroManager>
 
     private void ShowSkillUnlock(int level)
     {
-        if(level == 2)
+        if(level == GameStart.CityScene)
         {
             _updateTimes = 2;
             MySystemManager.Instance.LevelLoadedSignal.Disconnect(ShowSkillUnlock);
@@ -185,7 +185,7 @@ public class MyHeroManager : mySingleton<MyHeroManager>
         if (mySingleton<MyTutorialManager>.Instance.IsTutoring()) return;
         if (mySingleton<MyUIManager>.Instance.UI_Control != null
             && mySingleton<MyUIManager>.Instance.UI_Control.CurrentLayer.NumUI > 0
-            && (int)mySingleton<MyUIManager>.Instance.UI_Control.CurrentLayer.GetTop().Index < 150)
+            && mySingleton<MyUIManager>.Instance.UI_Control.CurrentLayer.GetTop().Index < UILayerIndex.Layer_Pop)
             return;
 
         MySystemManager.Instance.UpdateSignal.Disconnect(ShowSkillUnlock);

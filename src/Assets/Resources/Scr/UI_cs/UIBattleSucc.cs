@@ -24,7 +24,7 @@ public class UIBattleSucc : UIPanelBase
 
     void OnButtonBackClick()
     {
-        (mySingleton<MyUIManager>.Instance.UI_Control.ShowUI(UIConfig.ui_Loading) as UILoading).LoadScene(2, null);
+        (mySingleton<MyUIManager>.Instance.UI_Control.ShowUI(UIConfig.ui_Loading) as UILoading).LoadScene(GameStart.CityScene, null);
     }
 	
     public void SetDropCount(int player_level,int player_exp, int player_coin)
