@@ -43,24 +43,24 @@ public class UIBattleSucc : UIPanelBase
             list = new List<p_dungeon_drops>();
         }
 		List<p_dungeon_drops>.Enumerator enumerator = list.GetEnumerator();
-		Dictionary<int, GoodsNode> tmp1 = new Dictionary<int, GoodsNode>();
+		Dictionary<int, GoodsNode> goodsByTid = new Dictionary<int, GoodsNode>();
 		while (enumerator.MoveNext()){
 			GoodsNode goodsNode = null;
-			if (tmp1.TryGetValue(enumerator.Current.goods_tid, out goodsNode)) {
+			if (goodsByTid.TryGetValue(enumerator.Current.goods_tid, out goodsNode)) {
 				goodsNode.Number += enumerator.Current.num;
 			}else {
-				tmp1.Add(enumerator.Current.goods_tid, new GoodsNode().Init(1, enumerator.Current.goods_tid, enumerator.Current.num, 0, 1, 0, mySingleton<MyGoodsManager>.Instance.GetGoodsConfig(enumerator.Current.goods_tid), -1));
+				goodsByTid.Add(enumerator.Current.goods_tid, new GoodsNode().Init(1, enumerator.Current.goods_tid, enumerator.Current.num, 0, 1, 0, mySingleton<MyGoodsManager>.Instance.GetGoodsConfig(enumerator.Current.goods_tid), -1));
 			}
 		}
 		enumerator.Dispose();
-		List<IGridDataHolder> list2 = new List<IGridDataHolder>();
-		Dictionary<int, GoodsNode>.ValueCollection.Enumerator enumerator2 = tmp1.Values.GetEnumerator();
-		while (enumerator2.MoveNext()){
-			list2.Add(enumerator2.Current);
+		List<IGridDataHolder> drops = new List<IGridDataHolder>();
+		Dictionary<int, GoodsNode>.ValueCollection.Enumerator goodsEnumerator = goodsByTid.Values.GetEnumerator();
+		while (goodsEnumerator.MoveNext()){
+			drops.Add(goodsEnumerator.Current);
 		}
-		enumerator2.Dispose();
-		list2.Sort((IGridDataHolder gx, IGridDataHolder gy) => (gy as GoodsNode).TypeId - (gx as GoodsNode).TypeId);
-		this.Drops.SetData(list2);
+		goodsEnumerator.Dispose();
+		drops.Sort((IGridDataHolder gx, IGridDataHolder gy) => (gy as GoodsNode).TypeId - (gx as GoodsNode).TypeId);
+		this.Drops.SetData(drops);
 		mySingleton<MyNetManager>.Instance.goodsController.GetGoodsList(GoodsLocation.Backpack);
     }
     public void SetHeroes(List<p_hero> list)
@@ -121,10 +121,10 @@ public class UIBattleSucc : UIPanelBase
         Heroes.ManualUpdate();
     }
 
-    public void SetHeroes(int[] p)
+    public void SetHeroes(int[] heroIds)
     {
         List<BattleSuccHeroData> list = new List<BattleSuccHeroData>();
-        foreach (int heroid in p)
+        foreach (int heroid in heroIds)
         {
             HeroInfo info = mySingleton<MyHeroManager>.Instance.getHeroInfo(heroid);
             if(info != null)
