@@ -355,23 +355,23 @@ public class MyHeroManager : mySingleton<MyHeroManager>
     public proto.p_hero_attr GetHeroAttr(BattleType type, int id)
     {
         var func = default(HeroAttrDelegate);
-        var p_hero_attr = default(proto.p_hero_attr);
+        var attr = default(proto.p_hero_attr);
         if (_heroAttrDelegates.TryGetValue(type, out func))
         {
-            p_hero_attr = func(id);
+            attr = func(id);
         }
-        return p_hero_attr;
+        return attr;
     }
 
     public proto.p_hero_attr GetMonsterAttr(BattleType type, int id)
     {
         var func = default(HeroAttrDelegate);
-        var p_hero_attr = default(proto.p_hero_attr);
+        var attr = default(proto.p_hero_attr);
         if (_monsterAttrDelegates.TryGetValue(type, out func))
         {
-            p_hero_attr = func(id);
+            attr = func(id);
         }
-        return p_hero_attr;
+        return attr;
     }
 
     public void InitTrackDetector()
