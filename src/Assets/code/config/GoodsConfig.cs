@@ -154,8 +154,7 @@ public class GoodsNode : IGridDataHolder
 
 	public GoodsNode Clone()
 	{
-		var retval = new GoodsNode().Init(Id, TypeId, Number, Strengthen, Star, Exp, Config, HeroID);
-		return retval;
+		return new GoodsNode().Init(Id, TypeId, Number, Strengthen, Star, Exp, Config, HeroID);
 	}
 
 	public GoodsNode Init(int id, int type_id, int number, int strengthen, int star, int exp, GoodsConfig config, int hero_id = -1)

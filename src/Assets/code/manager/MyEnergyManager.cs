@@ -106,7 +106,7 @@ public class MyEnergyManager : mySingleton<MyEnergyManager>
         {
 			if (last_refresh_time + ENERGY_INTERVAL < ServerTime.Time)
 			{
-                int add = Mathf.FloorToInt((float)(ServerTime.Time - last_refresh_time) / (float)ENERGY_INTERVAL);
+                int add = Mathf.FloorToInt((float)(ServerTime.Time - last_refresh_time) / ENERGY_INTERVAL);
 				last_refresh_time += ENERGY_INTERVAL * add;
                 PlayerInfo.Instance.energy = Mathf.Min(PlayerInfo.Instance.energy + add, PlayerInfo.Instance.energy_max);
 				mySingleton<MyModelManager>.Instance.AddModel(new model.GetPlayerInfoModel(), false);
@@ -114,7 +114,7 @@ public class MyEnergyManager : mySingleton<MyEnergyManager>
         }
         else
         {
-            int add = Mathf.FloorToInt((float)(ServerTime.Time - last_refresh_time) / (float)ENERGY_INTERVAL);
+            int add = Mathf.FloorToInt((float)(ServerTime.Time - last_refresh_time) / ENERGY_INTERVAL);
             last_refresh_time += ENERGY_INTERVAL * add;
         }
 	}

@@ -70,7 +70,7 @@ public class UIBattleDropItem : UIGridItem {
                 this.CornerMask.gameObject.SetActive(false);
             }
 		}
-		this.Color.SetSprite(this._colorPrefix + (ushort)(int)this._goods.Config.color);
+		this.Color.SetSprite(this._colorPrefix + (ushort)this._goods.Config.color);
 		if(this._goods.Config.type == GoodsType.SoulStones){
 			this.Icon.SetSprite(MyResourceManager.Instance.GetHeroHeadAtlas(),string.Empty + this._goods.Config.icon);
             this.Icon.gameObject.transform.localScale = new Vector3(0.8f, 0.8f, 1f);

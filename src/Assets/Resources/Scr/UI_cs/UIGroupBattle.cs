@@ -23,8 +23,7 @@ public class UIGroupBattle  : MonoBehaviour {
 	}
 	
 	public void SetTimer(float timer) {
-		string text = GameUtil.GetTimerFormat((int)timer);
-		Text_Timer.text = text;
+		Text_Timer.text = GameUtil.GetTimerFormat((int)timer);
 	}
 	
 	public void HideStageCount() {
