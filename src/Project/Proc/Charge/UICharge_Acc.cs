@@ -11,7 +11,7 @@ public class UICharge_Acc : UISubBase
     protected override void _Awake()
     {
         base._Awake();
-        Desc.text = (mySingleton<MyLanguageManager>.Instance as MyLanguageManager).GetSysText("charge_acc_desc");
+        Desc.text = mySingleton<MyLanguageManager>.Instance.GetSysText("charge_acc_desc");
     }
 
     protected override void _SetShow()

@@ -11,7 +11,7 @@ public class UICharge_Cont : UISubBase
     protected override void _Awake()
     {
         base._Awake();
-        Desc.text = (mySingleton<MyLanguageManager>.Instance as MyLanguageManager).GetSysText("charge_cont_desc");
+        Desc.text = mySingleton<MyLanguageManager>.Instance.GetSysText("charge_cont_desc");
     }
 
     protected override void _SetShow()

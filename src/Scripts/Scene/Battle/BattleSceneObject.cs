@@ -1195,7 +1195,7 @@ public class BattleSceneObject : MonoBehaviour
 
         for (int i = 0; i < units.Length; i++)
         {
-            int id = (int)units[i];
+            int id = units[i];
             HeroFightInfo info = MyHeroManager.Instance.GetMonsterToHeroFightInfo(id, (int)BattleGroup.Right);
             GameObject obj = UnitFactory.Instance.CreateUnitAnim(info.heroData.avatar);
             obj.transform.parent = transform;

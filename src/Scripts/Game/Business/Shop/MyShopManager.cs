@@ -35,7 +35,7 @@ public class MyShopManager : mySingleton<MyShopManager>
     public ShopInfo SetShopInfo(t_goods_shop_info shopData)
     {
         ShopInfo shop = null;
-        ShopID id = (ShopID)(int)System.Enum.ToObject(typeof(ShopID), shopData.shop_id);
+        ShopID id = (ShopID)shopData.shop_id;
         if (!_shopPool.TryGetValue(id, out shop))
         {
             shop = new ShopInfo(){ Id = id };
