@@ -49,8 +49,7 @@ public class EnergyTips : DockedTips
 
     string Format(int hours, int minutes, int seconds)
     {
-        string format = string.Format(_format_string, hours, minutes, seconds);
-        return format;
+        return string.Format(_format_string, hours, minutes, seconds);
     }
 
     protected override void _SetData(ITipData value)
