@@ -21,7 +21,7 @@ public class SceneControl : MonoBehaviour, ITutorialActivator
     {
         //天空颜色
         System.DateTime time = GameUtility.GetDateTime(ServerTime.Time);
-        float h = (float)((float)time.Hour / (float)24);
+        float h = (float)time.Hour / 24;
         
         float value = 0.3f + 0.7f * Mathf.Sin(Mathf.PI * h);
         Sky.color = new Color(value, value, value);

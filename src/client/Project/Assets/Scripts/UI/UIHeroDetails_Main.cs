@@ -180,18 +180,16 @@ public class UIHeroDetails_Main : HeroDetailSubUI
     {
         UIHeroEquipList hel = mySingleton<MyUIManager>.Instance.UI_Control.ShowUI(UIConfig.ui_HeroEquipList) as UIHeroEquipList;
         
-        UIHeroDetails_GoodsItem heroitem = item as UIHeroDetails_GoodsItem;
-        
         hel.Hero = _HeroInfo;
-        if (heroitem.GoodsInfo == null)
+        if (item.GoodsInfo == null)
         {
-            hel.SwitchToEquipSubType((ushort)heroitem.EquipSubType);
+            hel.SwitchToEquipSubType((ushort)item.EquipSubType);
             hel.ShowList();
         }
         else 
         {
-            hel.SwitchToEquipSubType((ushort)heroitem.EquipSubType);
-            hel.SetDetail(heroitem.GoodsInfo);
+            hel.SwitchToEquipSubType((ushort)item.EquipSubType);
+            hel.SetDetail(item.GoodsInfo);
         }
     }
 
@@ -253,7 +251,7 @@ public class UIHeroDetails_Main : HeroDetailSubUI
             HeroType.SetSprite("hero_type_" + (int)_HeroInfo.heroConfig.cicon);
 		}
 
-        HeroNameFrame.SetSprite("herodetail_name_frame_" + (ushort)(int)info.heroConfig.color);
+        HeroNameFrame.SetSprite("herodetail_name_frame_" + (int)info.heroConfig.color);
     }
 
     #region avatar
