@@ -237,8 +237,8 @@ public class UIGateway : AbstractUIBase {
 				last = last ?? gateway;
 				_list_gateways.Add(gateway);
 			}
-		GatewaySectionConfig ssss = null;
-		GatewayConfig serverconfig = GetServer(last.id, out ssss);
+		GatewaySectionConfig lastSection = null;
+		GatewayConfig serverconfig = GetServer(last.id, out lastSection);
 		SECTION = sconfig;
 		GatewayList.SetData(_list_gateways);
 		GatewaySectionList.Refresh();
@@ -747,7 +747,7 @@ public class UIConsumableHerolist : UIPopBase,ITutorialActivator,IHeroModule
 			{
 				if(TabButton.SelectedIndex > 0)
 				{
-					if(TabButton.SelectedIndex != (int)e.Current.Value.heroConfig.row)
+					if(TabButton.SelectedIndex != e.Current.Value.heroConfig.row)
 					{
 						continue;
 					}
