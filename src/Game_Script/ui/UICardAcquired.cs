@@ -228,9 +228,9 @@ public class UICardAcquired : UIPanelBase, ITutorialActivator {
 
     private void OnNameLoaded(object obj) {
         var req = obj as AsyncToken;
-        Sprite prefab = (Sprite)req.Response.assetBundle.Load(_heroInfo.heroConfig.icon.ToString(), typeof(Sprite));
+        Sprite sprite = (Sprite)req.Response.assetBundle.Load(_heroInfo.heroConfig.icon.ToString(), typeof(Sprite));
 
-        NameSprite.sprite = prefab;
+        NameSprite.sprite = sprite;
     }
 
     private void HideHero() {

@@ -304,45 +304,45 @@ public class UIEquipUpgrade : UISubBase {
     }
 
     private void SetProperties() {
-        string str1 = string.Empty, str2 = string.Empty, str3 = string.Empty;
-        var attr1 = _equipBefore.FinalAttrs.attr_type;
-        var val1 = _equipBefore.FinalAttrs.attr_value;
-        int[] val2 = null;
-        val2 = _equipAfter.FinalAttrs.attr_value;
-        var len = attr1.Length;
+        string descText = string.Empty, beforeText = string.Empty, afterText = string.Empty;
+        var attrTypes = _equipBefore.FinalAttrs.attr_type;
+        var valuesBefore = _equipBefore.FinalAttrs.attr_value;
+        int[] valuesAfter = null;
+        valuesAfter = _equipAfter.FinalAttrs.attr_value;
+        var len = attrTypes.Length;
 
         for (var i = 0; i < len; i++) {
-            var attr = attr1[i];
-            var val = val1[i];
+            var attr = attrTypes[i];
+            var val = valuesBefore[i];
 
             if (attr <= 0) {
                 continue;
             }
-            if (string.IsNullOrEmpty(str1)) {
-                str1 = mySingleton<MyAttributesManager>.Instance.DescribeAttribute(attr) + string.Format(":<color=#ffffffff>{0}</color>", mySingleton<MyAttributesManager>.Instance.DescribeAttributeValue(attr, val));
-                str2 = mySingleton<MyAttributesManager>.Instance.DescribeAttributeValue(attr, val);
-                if (val2 != null) {
-                    if (val2[i] > val) {
-                        str3 = "<color=#1d7506ff>" + mySingleton<MyAttributesManager>.Instance.DescribeAttributeValue(attr, val2[i]) + "</color>";
+            if (string.IsNullOrEmpty(descText)) {
+                descText = mySingleton<MyAttributesManager>.Instance.DescribeAttribute(attr) + string.Format(":<color=#ffffffff>{0}</color>", mySingleton<MyAttributesManager>.Instance.DescribeAttributeValue(attr, val));
+                beforeText = mySingleton<MyAttributesManager>.Instance.DescribeAttributeValue(attr, val);
+                if (valuesAfter != null) {
+                    if (valuesAfter[i] > val) {
+                        afterText = "<color=#1d7506ff>" + mySingleton<MyAttributesManager>.Instance.DescribeAttributeValue(attr, valuesAfter[i]) + "</color>";
                     } else {
-                        str3 = mySingleton<MyAttributesManager>.Instance.DescribeAttributeValue(attr, val2[i]);
+                        afterText = mySingleton<MyAttributesManager>.Instance.DescribeAttributeValue(attr, valuesAfter[i]);
                     }
                 }
             } else {
-                str1 += "\n" + mySingleton<MyAttributesManager>.Instance.DescribeAttribute(attr) + string.Format(":<color=#ffffffff>{0}</color>", mySingleton<MyAttributesManager>.Instance.DescribeAttributeValue(attr, val));
-                str2 += "\n" + mySingleton<MyAttributesManager>.Instance.DescribeAttributeValue(attr, val);
-                if (val2 != null) {
-                    if (val2[i] > val) {
-                        str3 += "\n<color=#1d7506ff>" + mySingleton<MyAttributesManager>.Instance.DescribeAttributeValue(attr, val2[i]) + "</color>";
+                descText += "\n" + mySingleton<MyAttributesManager>.Instance.DescribeAttribute(attr) + string.Format(":<color=#ffffffff>{0}</color>", mySingleton<MyAttributesManager>.Instance.DescribeAttributeValue(attr, val));
+                beforeText += "\n" + mySingleton<MyAttributesManager>.Instance.DescribeAttributeValue(attr, val);
+                if (valuesAfter != null) {
+                    if (valuesAfter[i] > val) {
+                        afterText += "\n<color=#1d7506ff>" + mySingleton<MyAttributesManager>.Instance.DescribeAttributeValue(attr, valuesAfter[i]) + "</color>";
                     } else {
-                        str3 += "\n" + mySingleton<MyAttributesManager>.Instance.DescribeAttributeValue(attr, val2[i]);
+                        afterText += "\n" + mySingleton<MyAttributesManager>.Instance.DescribeAttributeValue(attr, valuesAfter[i]);
                     }
                 }
             }
         }
-        Property_Desc.text = str1;
+        Property_Desc.text = descText;
         Property_Before.text = string.Empty;
-        Property_After.text = str3;
+        Property_After.text = afterText;
         if (_equipAfter != null) {
             Property_After.gameObject.SetActive(_equipAfter.Star != _equipBefore.Star);
 
