@@ -1,4 +1,4 @@
-// The start: does the engine's part and no more. It points the game's URLs at the local stand-ins from a
+// The start: does the engine's part and no more. It points the game's URLs at the local servers from a
 // setting, registers the root objects of each scene, loads scene 0 and hands touches to the game's UI.
 using System;
 using System.IO;
