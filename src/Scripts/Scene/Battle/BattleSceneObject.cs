@@ -633,11 +633,11 @@ public class BattleSceneObject : MonoBehaviour
         }
         else if (MyBattleManager.Instance.battleType == BattleType.First)
         {
-            (MyUIManager.Instance.UI_Control.ShowUI(UIConfig.ui_Loading) as UILoading).LoadScene(2, null);
+            (MyUIManager.Instance.UI_Control.ShowUI(UIConfig.ui_Loading) as UILoading).LoadScene(GameStart.CityScene, null);
         }
         else if (MyBattleManager.Instance.battleType == BattleType.ArenaRecord)
         {
-            (MyUIManager.Instance.UI_Control.ShowUI(UIConfig.ui_Loading) as UILoading).LoadScene(2, null);
+            (MyUIManager.Instance.UI_Control.ShowUI(UIConfig.ui_Loading) as UILoading).LoadScene(GameStart.CityScene, null);
         }
         else
         {
@@ -658,7 +658,7 @@ public class BattleSceneObject : MonoBehaviour
         }
         else if (MyBattleManager.Instance.battleType == BattleType.ArenaRecord)
         {
-            (MyUIManager.Instance.UI_Control.ShowUI(UIConfig.ui_Loading) as UILoading).LoadScene(2, null);
+            (MyUIManager.Instance.UI_Control.ShowUI(UIConfig.ui_Loading) as UILoading).LoadScene(GameStart.CityScene, null);
         }
         else
         {

@@ -110,11 +110,6 @@ public static class MyRandom
 public class MyBattleManager : mySingleton<MyBattleManager>
 {
     /// <summary>
-    /// 战斗场景的编号
-    /// </summary>
-    public const int BattleSceneID = 3;
-
-    /// <summary>
     /// 战场宽度（单位x坐标在 ±ScreenHalfWidth 之内）
     /// </summary>
     public const float ScreenHalfWidth = 512f;
@@ -235,7 +230,7 @@ public class MyBattleManager : mySingleton<MyBattleManager>
         queue.Add(CreatePreloadTask(icons, effects, scenes));
 
         UILoading loading = mySingleton<MyUIManager>.Instance.UI_Control.ShowUI(UIConfig.ui_Loading) as UILoading;
-        loading.LoadScene(BattleSceneID, queue);
+        loading.LoadScene(GameStart.BattleScene, queue);
     }
 
     /// <summary>
